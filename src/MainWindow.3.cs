@@ -4,18 +4,14 @@ using System.Text;
 using System.Windows.Forms;
 using System.Collections;
 
-using GalveVan.Lib.Util.Ctrl;
 using GalveVan.Logic.Items;
 
 using GalveVan.Lib.Util;
 
 using GalveVan.Logic.Category;
 using GalveVan.UI.Forms;
-using GalveVan.Lib.Logic.EntityDecoring.Logging;
-using GalveVan.Lib.Util.ImageDB;
 using GalveVan.UI;
 using GalveVan.UI.Classes;
-using GalveVan.Lib.Logic.EntityDecoring.Item;
 using GalveVan.UI.Comm;
 using GalveVan.UI.Controls;
 using System.Drawing;

@@ -4,40 +4,20 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Diagnostics;
 using GalveVan.Lib.RemoteAccess;
-using GalveVan.Lib.AppRes;
-using GalveVan.Logic.Ftp;
 using GalveVan.Logic.Category;
 using GalveVan.Logic.Items;
-using GalveVan.Logic.Auth;
-using GalveVan.Logic.Service;
-using GalveVan.Logic.AuthedService;
 using GalveVan.Logic.User;
 using GalveVan.UI.Comm;
-using GalveVan.UI.Common;
 using GalveVan.UI.Forms;
 using GalveVan.UI;
-using GalveVan.Logic.AsyncToken;
-using GalveVan.Logic.Security;
-using GalveVan.Logic.Async.HttpPackage;
 using GalveVan.UI.ImportAndExport;
-using GalveVan.Logic.Cache;
-using GalveVan.Logic.UserInfo;
 using GalveVan.Logic.Version;
 
-using GalveVan.UI.ItemManagementTaskList;
 using GalveVan.Config;
 
-using GalveVan.Logic.Async.FileTrans.Taskman;
-using GalveVan.Logic.Async.FileTrans.CmdBase;
-using GalveVan.Logic.Async.FileTrans.FileTrans;
-using GalveVan.UI.UserInfo;
-using GalveVan.Logic.Settings;
-using GalveVan.UI.Settings;
-using GalveVan.Logic.Statistic;
 using System.Reflection;
 
 using log4net;
-using GalveVan.Logic.Exceptions;
 
 namespace GalveVan
 {
@@ -52,7 +32,8 @@ namespace GalveVan
 			Export,
 			Import,
 			ShopInfoUploading,
-			StockInfoUploading
+			StockInfoUploading,
+			Download, Upload, StoreSync, ClassSync, Normal
 		}
 
         private void timer1_Tick(object sender, EventArgs e)
