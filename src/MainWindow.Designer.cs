@@ -49,7 +49,7 @@ namespace GalveVan
             return button;
         }
 
-        private static PictureBox Icon(string text, int x, EventHandler click)
+        private static PictureBox SearchIcon(string text, int x, EventHandler click)
         {
             Bitmap image = new Bitmap(48, 22);
             using (Graphics g = Graphics.FromImage(image))
@@ -153,8 +153,8 @@ namespace GalveVan
             tbKeyWord.SetBounds(6, 4, 220, 22);
             tbKeyWord.TextChanged += tbKeyWord_TextChanged;
             tbKeyWord.Click += tbKeyWord_Click;
-            pictureBox1 = Icon("搜索", 232, pictureBox1_Click);
-            pictureBox2 = Icon("高级", 284, pictureBox2_Click);
+            pictureBox1 = SearchIcon("搜索", 232, pictureBox1_Click);
+            pictureBox2 = SearchIcon("高级", 284, pictureBox2_Click);
             lbAdvancedSearch = new LinkLabel();
             lbAdvancedSearch.Text = "高级搜索";
             lbAdvancedSearch.SetBounds(338, 8, 80, 20);

@@ -182,7 +182,7 @@ namespace GalveVan.Logic.Items
             Db.Exec("UPDATE item SET " + sets + " WHERE loc_id=@p" + values.Length, args);
         }
 
-        private void SetCategories(List<Category> cats)
+        internal void SetCategories(List<Category> cats)
         {
             Db.Exec("DELETE FROM item_cat WHERE loc_id=@p0", loc_id);
             foreach (Category c in cats)

@@ -62,6 +62,10 @@ namespace GalveVan.UI.Controls
                 if (tag != null) ShowEntries(tag);
             };
             ContextMenuStrip = menu;
+            UI.Classes.ClassesSyncProgress.Synced += delegate
+            {
+                if (!IsDisposed && Nodes.Count > 0) Init();
+            };
         }
 
         /// <summary>按节点种类显示右键菜单的条目。</summary>

@@ -18,9 +18,9 @@ namespace GalveVan.UI.Forms
         public ItemDetail detail = new ItemDetail();
 
         public CreateItem()
-            : base("新建商品", 680, 350)
+            : base("新建商品", 840, 350)
         {
-            detail.SetBounds(8, 8, 664, 300);
+            detail.SetBounds(8, 8, 824, 300);
             detail.button_save_basic_info.Visible = false;
             detail.SetItem(new Item());
             Controls.Add(detail);

@@ -4,10 +4,6 @@ using GalveVan.UI.Comm;
 
 namespace GalveVan.UI.Forms
 {
-    public class DownloadForm : TransferForm { public DownloadForm() : base("下载商品") { throw new NotImplementedException(); } }
-    public class UploadForm : TransferForm { public UploadForm() : base("上传商品") { throw new NotImplementedException(); } }
-    public class StoreSyncProgress : TransferForm { public StoreSyncProgress() : base("同步店铺") { throw new NotImplementedException(); } }
-    public class CommoditySyncProgress : TransferForm { public CommoditySyncProgress(int catId, int rootId, string key) : base("下载商品") { throw new NotImplementedException(); } }
     public class Importcsv : TransferForm { public DialogResult ImportcsvDialogResult; public Importcsv() : base("导入") { throw new NotImplementedException(); } }
     public class Exportcsv : TransferForm { public Exportcsv() : base("备份") { throw new NotImplementedException(); } }
     public class CreateTemplate : TransferForm { public CreateTemplate() : base("导入模板") { throw new NotImplementedException(); } }
@@ -15,10 +11,6 @@ namespace GalveVan.UI.Forms
 namespace GalveVan.UI.ImportAndExport
 {
     public class ImportTaoBaocsv : GalveVan.UI.Forms.Importcsv { }
-}
-namespace GalveVan.UI.Classes
-{
-    public class ClassesSyncProgress : TransferForm { public ClassesSyncProgress() : base("同步类目") { throw new NotImplementedException(); } }
 }
 namespace GalveVan.UI.DataGridUI
 {

@@ -38,20 +38,20 @@ namespace GalveVan.UI.Items
 
         public ItemDetail()
         {
-            Size = new Size(660, 300);
+            Size = new Size(820, 300);
             TabPage basic = new TabPage("基本信息"), more = new TabPage("详情描述");
             tabControl_QuickEdit.TabPages.AddRange(new TabPage[] { basic, more });
-            tabControl_QuickEdit.SetBounds(0, 0, 660, 262);
+            tabControl_QuickEdit.SetBounds(0, 0, 820, 262);
             tabControl_QuickEdit.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Bottom;
             shipping.Items.AddRange(new object[] { "卖家承担运费", "买家承担运费", "使用物流设置" });
             quality.Items.AddRange(new object[] { "全新", "二手" });
             period.Items.AddRange(new object[] { "7", "14" });
-            Field(basic, 0, 0, "标题", title, 430);
+            Field(basic, 0, 0, "标题", title, 520);
             Field(basic, 1, 0, "价格(元)", price, 100); Field(basic, 1, 1, "数量", count, 60); Field(basic, 1, 2, "限购", buyLimit, 60);
-            Field(basic, 2, 0, "商品类目", itemClass, 160); Field(basic, 2, 1, "店铺分类", shopCat, 160);
-            Field(basic, 3, 0, "运费", shipping, 110); Field(basic, 3, 1, "平邮", fees[0], 50); Field(basic, 3, 2, "快递", fees[1], 50);
+            Field(basic, 2, 0, "商品类目", itemClass, 125); Field(basic, 2, 1, "店铺分类", shopCat, 125);
+            Field(basic, 3, 0, "运费", shipping, 125); Field(basic, 3, 1, "平邮", fees[0], 50); Field(basic, 3, 2, "快递", fees[1], 50);
             Field(basic, 3, 3, "EMS", fees[2], 50);
-            Field(basic, 4, 0, "物流设置", template, 160); Field(basic, 4, 1, "新旧程度", quality, 70); Field(basic, 4, 2, "有效期(天)", period, 50);
+            Field(basic, 4, 0, "物流设置", template, 125); Field(basic, 4, 1, "新旧程度", quality, 70); Field(basic, 4, 2, "有效期(天)", period, 50);
             Field(basic, 5, 0, "省", province, 80); Field(basic, 5, 1, "城市", city, 80);
             Field(basic, 6, 0, "", invoice, 70); Field(basic, 6, 1, "", warranty, 70); Field(basic, 6, 2, "", recommend, 90);
             invoice.Text = "发票"; warranty.Text = "保修"; recommend.Text = "店铺推荐";
@@ -61,7 +61,7 @@ namespace GalveVan.UI.Items
             desc.Multiline = true; desc.ScrollBars = ScrollBars.Vertical; desc.Dock = DockStyle.Fill;
             more.Controls.Add(desc);
             button_save_basic_info.Text = "保存";
-            button_save_basic_info.SetBounds(560, 268, 90, 26);
+            button_save_basic_info.SetBounds(720, 268, 90, 26);
             button_save_basic_info.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             button_save_basic_info.Click += delegate { Save(); };
             labelStdError.ForeColor = Color.Red;
@@ -88,7 +88,7 @@ namespace GalveVan.UI.Items
 
         private static void Field(Control page, int row, int col, string caption, Control input, int width)
         {
-            int x = 8 + col * 160, y = 8 + row * 28;
+            int x = 8 + col * 200, y = 8 + row * 28;
             if (caption != "")
             {
                 Label label = new Label();
