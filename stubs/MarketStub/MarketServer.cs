@@ -78,6 +78,11 @@ namespace MarketStub
                 status = 404;
                 answer = Error(ex.Message);
             }
+            catch (Exception ex)
+            {
+                status = 500;
+                answer = Error(ex.Message);
+            }
             byte[] body = Encoding.UTF8.GetBytes(json.Serialize(answer));
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json; charset=utf-8";
@@ -155,7 +160,8 @@ namespace MarketStub
             {
                 item["shop_cats"] = new ArrayList();
             }
-            ArrayList items = (ArrayList)shop["items"];
+            ArrayList items = new ArrayList((ICollection)shop["items"]);
+            shop["items"] = items;
             string iid = Convert.ToString(item.ContainsKey("iid") ? item["iid"] : "0");
             int index = items.Count;
             if (iid == "0" || iid == "")

@@ -53,10 +53,14 @@ namespace GalveVan.Lib.RemoteAccess
                 {
                     throw;
                 }
+                string text;
                 using (StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8))
                 {
-                    throw new InvalidOperationException(reader.ReadToEnd());
+                    text = reader.ReadToEnd();
                 }
+                // 服务器以 {"error": "原因"} 说明拒绝的原因。
+                Dictionary<string, object> error = text.StartsWith("{") ? new JavaScriptSerializer().DeserializeObject(text) as Dictionary<string, object> : null;
+                throw new InvalidOperationException(error != null && error.ContainsKey("error") ? Convert.ToString(error["error"]) : text);
             }
         }
     }
