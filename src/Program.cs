@@ -2,6 +2,8 @@ using System;
 using System.Windows.Forms;
 using log4net.Config;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("GalveVan.Tests")]
+
 namespace GalveVan
 {
     internal static class Program

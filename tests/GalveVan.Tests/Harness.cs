@@ -55,6 +55,12 @@ namespace GalveVan.Tests
             return typeof(MainWindow).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Window, args);
         }
 
+        /// <summary>Clicks a top-level entry of the tree's context menu on the selected node.</summary>
+        public void TreeMenu(string text)
+        {
+            Call("lorbefenTree1_TreeNodeContextMenuClicked", Tree, new ToolStripItemClickedEventArgs(new ToolStripMenuItem(text)));
+        }
+
         /// <summary>Selects the tree node whose name (text before the count) is given.</summary>
         public void Choose(string name)
         {

@@ -102,7 +102,7 @@ namespace GalveVan.Tests
                 Remote("特价一", "onsale", "2");
                 Remote("其他", "instock", "1");
                 app.Choose("特价");
-                app.Call("lorbefenTree1_TreeNodeContextMenuClicked", null, new ToolStripItemClickedEventArgs(new ToolStripMenuItem("下载")));
+                app.TreeMenu("下载");
                 Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM item"));
                 Assert.Equal("特价 1", app.NodeText("特价"));
                 Assert.Equal("特价一", app.List.Items[0].Text);

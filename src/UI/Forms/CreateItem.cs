@@ -33,7 +33,7 @@ namespace GalveVan.UI.Forms
                     if (ItemUpdateHandler != null) ItemUpdateHandler(this, item, action);
                     return;
                 }
-                item.catelogtype = IsTemplate ? CateLogType.TEMPLATE : detail.onSale.Visible ? detail.ShelfDecision : Logtype;
+                item.catelogtype = IsTemplate ? CateLogType.TEMPLATE : detail.ShelfDecision != CateLogType.UNKNOWN ? detail.ShelfDecision : Logtype;
                 DialogResult = DialogResult.OK;
             };
         }

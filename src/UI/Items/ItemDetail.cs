@@ -34,7 +34,7 @@ namespace GalveVan.UI.Items
         internal RadioButton onSale = new RadioButton(), inStock = new RadioButton();
         private Label shelfLabel = new Label();
         private Item item = new Item();
-        private bool loading;
+        private bool loading, shelfShown;
 
         public ItemDetail()
         {
@@ -119,13 +119,13 @@ namespace GalveVan.UI.Items
 
         public void ShowShelfDecisionControls(bool show)
         {
-            shelfLabel.Visible = onSale.Visible = inStock.Visible = show;
+            shelfShown = shelfLabel.Visible = onSale.Visible = inStock.Visible = show;
         }
 
-        /// <summary>出售中或仓库中，由放入的选择决定。</summary>
+        /// <summary>放入出售中或仓库中；不显示这一选择时为 UNKNOWN。</summary>
         public CateLogType ShelfDecision
         {
-            get { return onSale.Checked ? CateLogType.INSTOCK : CateLogType.FORSALE; }
+            get { return !shelfShown ? CateLogType.UNKNOWN : onSale.Checked ? CateLogType.INSTOCK : CateLogType.FORSALE; }
         }
 
         public void SetItem(Item value)
