@@ -388,7 +388,7 @@ namespace GalveVan.Logic.Items
             Db.Exec("DELETE FROM item WHERE loc_id IN (SELECT loc_id FROM action_id); DELETE FROM item_cat WHERE loc_id IN (SELECT loc_id FROM action_id);");
             Db.Exec("INSERT INTO item (loc_id," + string.Join(",", Columns) + ") SELECT loc_id," + string.Join(",", Columns) + " FROM action_item WHERE step = @p0", step);
             Db.Exec("INSERT INTO item_cat (loc_id, lcid, type) SELECT loc_id, lcid, type FROM action_cat WHERE step = @p0", step);
-            Db.Exec("UPDATE action_state SET state = @p0", 1 - step);
+            Db.Exec("UPDATE action_state SET state = @p0", step);
         }
 
         /// <summary>1：可撤销；0：可重做；-1：都不可以。</summary>

@@ -17,12 +17,11 @@ namespace GalveVan.UI.Forms
             tree.ContextMenuStrip = null;
             tree.Init();
             Controls.Add(tree);
+            ok.Click += delegate { CatTag = tree.GetSelectedNodeTag(); };
         }
 
-        public NodeTag CatTag
-        {
-            get { return tree.GetSelectedNodeTag(); }
-        }
+        /// <summary>确定时选中的节点。</summary>
+        public NodeTag CatTag;
     }
 
     public enum CopyMoveType { Move, Copy }
