@@ -126,7 +126,7 @@ namespace GalveVan
             String[] head = new string[] { "商品名", "类目", "价格", "修改前", "修改后" };
             // Both the category column and the "before" column show icid; only column 4 is
             // editable.
-            String[] prop = new string[] { "item_name", "icid", "item_price", "icid", "new_catline" };
+            String[] prop = new string[] { "item_name", "icid", "item_price", "icid", "new_icid" };
             GalveVan.Logic.Category.NodeTag tag = lorbefenTree1.GetSelectedNodeTag();
             Item item2 = new Item();
             List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
@@ -490,7 +490,7 @@ namespace GalveVan
                     {
                         GalveVan.Logic.Category.NodeTag tag = lorbefenTree1.GetSelectedNodeTag();
                         String[] head = new string[] { "商品名", "类目", "价格", "修改前", "修改后" };
-                        String[] prop = new string[] { "item_name", "icid", "item_price", "icid", "new_catline" };
+                        String[] prop = new string[] { "item_name", "icid", "item_price", "icid", "new_icid" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.商品类目);

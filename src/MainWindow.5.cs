@@ -26,7 +26,8 @@ namespace GalveVan
         private bool cachedByCut;
         private UI.Forms.CreateItem diagCreateItem;
         /// <summary>消费者保障的五项，依次对应 xb 的第 0 至 4 位。</summary>
-        private string[] loc_xbs = { "如实描述", "7天退换", "假一赔三", "30天维修", "闪电发货" };
+        internal static readonly string[] XbLabels = { "如实描述", "7天退换", "假一赔三", "30天维修", "闪电发货" };
+        private string[] loc_xbs = XbLabels;
         private bool forceCloseMainWindow;
         private bool CommodifyListTriggeredBySearch;
 

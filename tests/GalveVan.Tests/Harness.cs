@@ -109,6 +109,7 @@ namespace GalveVan.Tests
         public static void Answer<T>(Action<T> answer, string typeName = null) where T : Form
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            Pending.Add(timer);
             timer.Interval = 50;
             timer.Tick += delegate
             {
@@ -124,6 +125,8 @@ namespace GalveVan.Tests
             };
             timer.Start();
         }
+
+        private static System.Collections.Generic.List<System.Windows.Forms.Timer> Pending = new System.Collections.Generic.List<System.Windows.Forms.Timer>();
 
         /// <summary>Answers the next message box with the given result.</summary>
         public static void AnswerMessage(DialogResult result)
@@ -150,6 +153,8 @@ namespace GalveVan.Tests
 
         public void Dispose()
         {
+            foreach (System.Windows.Forms.Timer timer in Pending) timer.Stop();
+            Pending.Clear();
             foreach (Form form in new System.Collections.ArrayList(Application.OpenForms)) if (form != Window) form.Close();
             Window.ForceCloseMainWindow = true;
             Window.Close();

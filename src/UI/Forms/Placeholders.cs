@@ -12,25 +12,3 @@ namespace GalveVan.UI.ImportAndExport
 {
     public class ImportTaoBaocsv : GalveVan.UI.Forms.Importcsv { }
 }
-namespace GalveVan.UI.DataGridUI
-{
-    public class DataGridUI : DataGridView
-    {
-        public int[] NewValueColumIndex;
-        public string[] Headers;
-        public string[] DisplayFields;
-        public object BackgroundData;
-        public Sorter MySorter = new Sorter();
-    }
-    public class Sorter { public System.Collections.Generic.List<int> IntColumnList = new System.Collections.Generic.List<int>(); }
-}
-namespace GalveVan.UI.Batch
-{
-    public class BatchHostWindow : Form
-    {
-        public Logic.Items.ItemProperty ModifyPanel;
-        public string icid_for_xb;
-        public GalveVan.UI.DataGridUI.DataGridUI itemListView = new GalveVan.UI.DataGridUI.DataGridUI();
-        public BatchHostWindow() { throw new NotImplementedException(); }
-    }
-}
