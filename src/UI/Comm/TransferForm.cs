@@ -14,9 +14,9 @@ namespace GalveVan.UI.Comm
     public class TransferForm : Form, INetCtrl
     {
         public string LogPath;
-        protected Label label = new Label();
+        protected internal Label label = new Label();
         protected ProgressBar bar = new ProgressBar();
-        protected Button closeButton = new Button();
+        protected internal Button closeButton = new Button();
         private BackgroundWorker worker;
         private bool complete = true;
 
@@ -41,11 +41,14 @@ namespace GalveVan.UI.Comm
             return complete;
         }
 
-        /// <summary>开始前的准备（如选择文件）；返回 false 则不传输直接关闭。</summary>
+        /// <summary>显示后的准备；返回 false 时不立即传输，由窗口稍后调用 Start（如选好文件后）。</summary>
         protected virtual bool Prepare()
         {
             return true;
         }
+
+        /// <summary>传输结束后要告诉用户的话；不为空时窗口显示它并等用户关闭。</summary>
+        protected string Summary;
 
         /// <summary>在后台线程执行的传输。</summary>
         protected virtual void Work()
@@ -60,11 +63,14 @@ namespace GalveVan.UI.Comm
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
-            if (!Prepare())
+            if (Prepare())
             {
-                Close();
-                return;
+                Start();
             }
+        }
+
+        protected void Start()
+        {
             complete = false;
             worker = new BackgroundWorker();
             worker.WorkerReportsProgress = true;
@@ -80,8 +86,14 @@ namespace GalveVan.UI.Comm
                 if (a.Error == null)
                 {
                     Done();
-                    DialogResult = DialogResult.OK;
-                    Close();
+                    if (Summary == null)
+                    {
+                        DialogResult = DialogResult.OK;
+                        Close();
+                        return;
+                    }
+                    label.Text = Summary;
+                    closeButton.Enabled = true;
                     return;
                 }
                 label.Text = "失败：" + a.Error.Message;

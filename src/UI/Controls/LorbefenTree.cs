@@ -16,6 +16,14 @@ namespace GalveVan.UI.Controls
     public class LorbefenTree : TreeView
     {
         public event CategoryChosenHandler CategoryChosen;
+
+        /// <summary>分类有增减时（类目同步、导入）发出（界面线程），各分类树据此重建。</summary>
+        public static event System.Action CategoriesChanged;
+
+        public static void OnCategoriesChanged()
+        {
+            if (CategoriesChanged != null) CategoriesChanged();
+        }
         public event ToolStripItemClickedEventHandler TreeNodeContextMenuClicked;
 
         public ToolStripMenuItem toolStripMenuItem1 = new ToolStripMenuItem("价格");
@@ -33,6 +41,7 @@ namespace GalveVan.UI.Controls
         public ToolStripMenuItem toolStripMenuItem12 = new ToolStripMenuItem("商品类目");
 
         private ContextMenuStrip menu = new ContextMenuStrip();
+        private bool building;
 
         public LorbefenTree()
         {
@@ -62,7 +71,7 @@ namespace GalveVan.UI.Controls
                 if (tag != null) ShowEntries(tag);
             };
             ContextMenuStrip = menu;
-            UI.Classes.ClassesSyncProgress.Synced += delegate
+            CategoriesChanged += delegate
             {
                 if (!IsDisposed && Nodes.Count > 0) Init();
             };
@@ -96,6 +105,8 @@ namespace GalveVan.UI.Controls
         /// <summary>从本地数据库重建整棵树。</summary>
         public void Init()
         {
+            NodeTag selected = SelectedNode == null ? null : SelectedNode.Tag as NodeTag;
+            building = true;
             BeginUpdate();
             Nodes.Clear();
             Nodes.Add(Root("本地商品", CateLogType.LOCAL, 1));
@@ -114,6 +125,8 @@ namespace GalveVan.UI.Controls
             }
             ExpandAll();
             EndUpdate();
+            SelectedNode = selected == null ? null : Find(Nodes, selected);
+            building = false;
             ChangeDescForNodes();
         }
 
@@ -198,7 +211,7 @@ namespace GalveVan.UI.Controls
         protected override void OnAfterSelect(TreeViewEventArgs e)
         {
             base.OnAfterSelect(e);
-            if (CategoryChosen != null && e.Node != null && e.Node.Tag is NodeTag)
+            if (!building && CategoryChosen != null && e.Node != null && e.Node.Tag is NodeTag)
             {
                 CategoryChosen((NodeTag)e.Node.Tag, false);
             }

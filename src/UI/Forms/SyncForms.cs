@@ -99,9 +99,6 @@ namespace GalveVan.UI.Classes
     /// <summary>同步商品类目、店铺分类、运费模板和用户信息。</summary>
     public class ClassesSyncProgress : TransferForm
     {
-        /// <summary>同步成功后发出（界面线程），分类树据此更新店铺分类。</summary>
-        public static event EventHandler Synced;
-
         public ClassesSyncProgress()
             : base("同步类目")
         {
@@ -116,7 +113,7 @@ namespace GalveVan.UI.Classes
 
         protected override void Done()
         {
-            if (Synced != null) Synced(this, EventArgs.Empty);
+            UI.Controls.LorbefenTree.OnCategoriesChanged();
         }
     }
 }
