@@ -28,11 +28,6 @@ namespace GalveVan.Tests
             return said;
         }
 
-        private static object Scalar(string sql)
-        {
-            return Db.Scalar(sql);
-        }
-
         [Fact]
         public void BackupThenImportGivesTheSameItems()
         {
@@ -50,9 +45,9 @@ namespace GalveVan.Tests
                 AnswerFile(file);
                 app.Click("menuStrip1", "数据", "导入");
                 Assert.Equal("甲, \"引号\"", app.List.Items[0].Text);
-                Assert.Equal("一行\n二行", Scalar("SELECT item_desc FROM item WHERE catelogtype = 1"));
-                Assert.Equal("42", Scalar("SELECT iid FROM item WHERE catelogtype = 3"));
-                Assert.Equal(0L, Scalar("SELECT Loc_edit FROM item WHERE catelogtype = 3"));
+                Assert.Equal("一行\n二行", App.Scalar("SELECT item_desc FROM item WHERE catelogtype = 1"));
+                Assert.Equal("42", App.Scalar("SELECT iid FROM item WHERE catelogtype = 3"));
+                Assert.Equal(0L, App.Scalar("SELECT Loc_edit FROM item WHERE catelogtype = 3"));
                 Assert.Equal("夏装 1", app.NodeText("夏装"));
                 Assert.Equal("特价 1", app.NodeText("特价"));
             }
@@ -72,7 +67,7 @@ namespace GalveVan.Tests
                 string[] said = AnswerFile(file);
                 app.Click("toolStripWithTransparentLabel1", "导入", "导入淘宝商品");
                 Assert.Equal("导入 1 个商品，略过 2 行：第 3 行：没有宝贝名称；第 4 行：宝贝价格不是数字：abc", said[0]);
-                Assert.Equal("外套|9950|3|1|浙江杭州|14|5,10,20|1|0|1|<p>好</p>", Scalar(
+                Assert.Equal("外套|9950|3|1|浙江杭州|14|5,10,20|1|0|1|<p>好</p>", App.Scalar(
                     "SELECT item_name || '|' || item_price || '|' || item_count || '|' || item_quality || '|' || item_province || item_city || '|' || item_period || '|' || vt_item_shipping_cost || '|' || item_has_invoice || '|' || item_has_warranty || '|' || loc_is_recommand || '|' || item_desc FROM item WHERE catelogtype = 1"));
                 Assert.Equal(1, app.List.Items.Count);
             }
@@ -88,7 +83,7 @@ namespace GalveVan.Tests
                 AnswerFile(file);
                 app.Click("menuStrip1", "模板", "导入模板");
                 Assert.Equal("常用 1", app.NodeText("常用"));
-                Assert.Equal(1L, Scalar("SELECT item_status FROM item"));
+                Assert.Equal(1L, App.Scalar("SELECT item_status FROM item"));
                 app.Choose("商品模板");
                 app.SelectRows(0);
                 App.Answer<CreateItem>(delegate(CreateItem dialog)
@@ -98,7 +93,7 @@ namespace GalveVan.Tests
                     dialog.AcceptButton.PerformClick();
                 });
                 app.Click("menuStrip1", "模板", "模板建商品");
-                Assert.Equal("20500", Scalar("SELECT catelogtype || item_status || item_price FROM item WHERE loc_id = 2"));
+                Assert.Equal("20500", App.Scalar("SELECT catelogtype || item_status || item_price FROM item WHERE loc_id = 2"));
                 Assert.Equal("商品模板 1", app.NodeText("商品模板"));
             }
         }

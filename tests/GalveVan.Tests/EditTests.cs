@@ -9,11 +9,6 @@ namespace GalveVan.Tests
 {
     public class EditTests
     {
-        private static object Scalar(string sql, params object[] args)
-        {
-            return Db.Scalar(sql, args);
-        }
-
         /// <summary>Fills the new-item dialog with a title (and the on-sale choice) and confirms.</summary>
         private static void AnswerCreate(string title, bool onSale)
         {
@@ -42,9 +37,9 @@ namespace GalveVan.Tests
                 pane.quality.SelectedIndex = 1;
                 Assert.True(pane.button_save_basic_info.Enabled);
                 pane.button_save_basic_info.PerformClick();
-                Assert.Equal("新标题", Scalar("SELECT item_name FROM item"));
-                Assert.Equal(350L, Scalar("SELECT item_price FROM item"));
-                Assert.Equal(1L, Scalar("SELECT Loc_edit FROM item"));
+                Assert.Equal("新标题", App.Scalar("SELECT item_name FROM item"));
+                Assert.Equal(350L, App.Scalar("SELECT item_price FROM item"));
+                Assert.Equal(1L, App.Scalar("SELECT Loc_edit FROM item"));
                 Assert.Equal("新品", app.List.Items[0].Tag is Item ? ((Item)app.List.Items[0].Tag).CatLine : null);
                 Assert.Equal(new string[] { "新标题", "女装", (3.5).ToString() + "元", "二手" },
                     new string[] { app.List.Items[0].SubItems[0].Text, app.List.Items[0].SubItems[1].Text, app.List.Items[0].SubItems[2].Text, app.List.Items[0].SubItems[4].Text });
@@ -73,7 +68,7 @@ namespace GalveVan.Tests
                 pane.shipping.SelectedIndex = 1;
                 pane.button_save_basic_info.PerformClick();
                 Assert.Equal("运费必须是数字", pane.labelStdError.Text);
-                Assert.Equal(0L, Scalar("SELECT item_price FROM item"));
+                Assert.Equal(0L, App.Scalar("SELECT item_price FROM item"));
             }
         }
 
@@ -85,8 +80,8 @@ namespace GalveVan.Tests
                 app.Choose("本地商品");
                 AnswerCreate("新手机", true);
                 app.Click("toolStripWithTransparentLabel1", "新建商品");
-                Assert.Equal(2L, Scalar("SELECT catelogtype FROM item WHERE item_name = '新手机'"));
-                Assert.Equal(1250L, Scalar("SELECT item_price FROM item"));
+                Assert.Equal(2L, App.Scalar("SELECT catelogtype FROM item WHERE item_name = '新手机'"));
+                Assert.Equal(1250L, App.Scalar("SELECT item_price FROM item"));
                 Assert.Equal("出售中的商品 1", app.NodeText("出售中的商品"));
             }
         }
@@ -106,12 +101,12 @@ namespace GalveVan.Tests
                 app.Choose("特价");
                 AnswerCreate("特价品", false);
                 app.TreeMenu("新建商品");
-                Assert.Equal(3L, Scalar("SELECT catelogtype FROM item WHERE item_name = '特价品'"));
+                Assert.Equal(3L, App.Scalar("SELECT catelogtype FROM item WHERE item_name = '特价品'"));
                 Assert.Equal("特价 1", app.NodeText("特价"));
                 app.Choose("常用");
                 AnswerCreate("模板一", false);
                 app.TreeMenu("新建模板");
-                Assert.Equal(1L, Scalar("SELECT item_status FROM item WHERE item_name = '模板一'"));
+                Assert.Equal(1L, App.Scalar("SELECT item_status FROM item WHERE item_name = '模板一'"));
                 Assert.Equal("常用 1", app.NodeText("常用"));
                 Assert.Equal("商品模板 1", app.NodeText("商品模板"));
             }
@@ -131,7 +126,7 @@ namespace GalveVan.Tests
                     dialog.AcceptButton.PerformClick();
                 });
                 app.Click("menuStrip1", "商品", "编辑");
-                Assert.Equal("改后", Scalar("SELECT item_name FROM item"));
+                Assert.Equal("改后", App.Scalar("SELECT item_name FROM item"));
                 Assert.Equal("改后", app.List.Items[0].Text);
                 Assert.Equal(1, Application.OpenForms.Count);
             }
@@ -171,20 +166,20 @@ namespace GalveVan.Tests
                 App.Answer<TextInputForm>(delegate(TextInputForm f) { f.NewName = "春装"; f.AcceptButton.PerformClick(); });
                 app.TreeMenu("新建子分类");
                 Assert.Equal("春装 0", app.NodeText("春装"));
-                long lcid = (long)Scalar("SELECT lcid FROM category WHERE name = '春装'");
+                long lcid = (long)App.Scalar("SELECT lcid FROM category WHERE name = '春装'");
                 App.Sql("INSERT INTO item_cat VALUES (1, @p0, 1)", lcid);
                 app.Choose("春装");
                 App.Answer<RenameItem>(delegate(RenameItem f) { f.NewName = "春夏装"; f.AcceptButton.PerformClick(); });
                 app.TreeMenu("重命名分类");
-                Assert.Equal("春夏装", Scalar("SELECT name FROM category WHERE lcid = @p0", lcid));
+                Assert.Equal("春夏装", App.Scalar("SELECT name FROM category WHERE lcid = @p0", lcid));
                 Assert.Equal("春夏装 1", app.NodeText("春夏装"));
                 App.AnswerMessage(DialogResult.OK);
                 app.TreeMenu("删除分类");
-                Assert.Null(Scalar("SELECT name FROM category WHERE lcid = @p0", lcid));
+                Assert.Null(App.Scalar("SELECT name FROM category WHERE lcid = @p0", lcid));
                 Assert.Equal("本地商品 1", app.NodeText("本地商品"));
                 app.Choose("回收站");
                 app.TreeMenu("清空回收站");
-                Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM item"));
+                Assert.Equal(1L, App.Scalar("SELECT COUNT(*) FROM item"));
                 TextInputForm empty = new TextInputForm("名称");
                 empty.NewName = "  ";
                 Assert.False(empty.AcceptButton is Button && ((Button)empty.AcceptButton).Enabled);

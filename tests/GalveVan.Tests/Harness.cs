@@ -67,7 +67,7 @@ namespace GalveVan.Tests
             Tree.SelectedNode = Find(Tree.Nodes, name);
         }
 
-        private static TreeNode Find(TreeNodeCollection nodes, string name)
+        public static TreeNode Find(TreeNodeCollection nodes, string name)
         {
             foreach (TreeNode node in nodes)
             {
@@ -143,6 +143,19 @@ namespace GalveVan.Tests
                 Thread.Sleep(10);
             }
             Assert.True(done(), "timed out");
+        }
+
+        public static object Scalar(string sql, params object[] args)
+        {
+            return Db.Scalar(sql, args);
+        }
+
+        /// <summary>The text of the last log window shown.</summary>
+        public static string LogText()
+        {
+            string text = null;
+            foreach (Form f in Application.OpenForms) if (f is GalveVan.UI.Forms.ItemLogForm) text = ((GalveVan.UI.Forms.ItemLogForm)f).textLog.Text;
+            return text;
         }
 
         /// <summary>Runs SQL on the window's store, with @p0… parameters.</summary>

@@ -25,19 +25,6 @@ namespace GalveVan.Tests
             Server.Post("items", item);
         }
 
-        private static object Scalar(string sql, params object[] args)
-        {
-            return Db.Scalar(sql, args);
-        }
-
-        private static string LastLog(App app)
-        {
-            ItemLogForm log = null;
-            foreach (Form f in Application.OpenForms) if (f is ItemLogForm) log = (ItemLogForm)f;
-            Assert.NotNull(log);
-            return log.textLog.Text;
-        }
-
         [Fact]
         public void CategorySyncAtStartFillsTheStore()
         {
@@ -58,9 +45,9 @@ namespace GalveVan.Tests
                 App.Sql("INSERT INTO item (catelogtype, item_name, Loc_edit) VALUES (2, '手机', 1), (3, '', 1), (1, '本地', 1)");
                 App.Sql("INSERT INTO item_cat VALUES (1, (SELECT lcid FROM category WHERE name = '新品'), 3)");
                 app.Click("toolStripWithTransparentLabel1", "上传");
-                Assert.Equal("1001", Scalar("SELECT iid FROM item WHERE loc_id = 1"));
-                Assert.Equal(0L, Scalar("SELECT Loc_edit FROM item WHERE loc_id = 1"));
-                string log = LastLog(app);
+                Assert.Equal("1001", App.Scalar("SELECT iid FROM item WHERE loc_id = 1"));
+                Assert.Equal(0L, App.Scalar("SELECT Loc_edit FROM item WHERE loc_id = 1"));
+                string log = App.LogText();
                 Assert.Contains("已上传：手机", log);
                 Assert.Contains("未上传：：商品标题不能为空", log);
                 Assert.DoesNotContain("本地", log);
@@ -80,18 +67,13 @@ namespace GalveVan.Tests
                 Remote("违规", "illegal");
                 App.Sql("INSERT INTO item (catelogtype, item_name, iid, Loc_edit) VALUES (2, '本地改过', '1001', 1)");
                 app.Click("menuStrip1", "商品", "下载");
-                Assert.Equal(2L, Scalar("SELECT catelogtype FROM item WHERE item_name = '本地改过'"));
-                Assert.Equal(3L, Scalar("SELECT catelogtype FROM item WHERE item_name = '库存'"));
-                Assert.Equal((long)CateLogType违规(), Scalar("SELECT catelogtype FROM item WHERE item_name = '违规'"));
-                Assert.Null(Scalar("SELECT loc_id FROM item WHERE item_name = '在售'"));
-                Assert.Contains("未覆盖（本地有修改）：本地改过", LastLog(app));
+                Assert.Equal(2L, App.Scalar("SELECT catelogtype FROM item WHERE item_name = '本地改过'"));
+                Assert.Equal(3L, App.Scalar("SELECT catelogtype FROM item WHERE item_name = '库存'"));
+                Assert.Equal((long)(int)Logic.Category.CateLogType.违规下架, App.Scalar("SELECT catelogtype FROM item WHERE item_name = '违规'"));
+                Assert.Null(App.Scalar("SELECT loc_id FROM item WHERE item_name = '在售'"));
+                Assert.Contains("未覆盖（本地有修改）：本地改过", App.LogText());
                 Assert.Equal("特价 0", app.NodeText("特价"));
             }
-        }
-
-        private static int CateLogType违规()
-        {
-            return (int)Logic.Category.CateLogType.违规下架;
         }
 
         [Fact]
@@ -103,7 +85,7 @@ namespace GalveVan.Tests
                 Remote("其他", "instock", "1");
                 app.Choose("特价");
                 app.TreeMenu("下载");
-                Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM item"));
+                Assert.Equal(1L, App.Scalar("SELECT COUNT(*) FROM item"));
                 Assert.Equal("特价 1", app.NodeText("特价"));
                 Assert.Equal("特价一", app.List.Items[0].Text);
             }
@@ -118,9 +100,9 @@ namespace GalveVan.Tests
                 App.Sql("INSERT INTO item (catelogtype, item_name, iid, Loc_edit) VALUES (3, '本地改过', '1001', 1), (2, '网站上没有', '999', 0), (1, '本地商品', '0', 1)");
                 App.AnswerMessage(DialogResult.OK);
                 app.Click("toolStripWithTransparentLabel1", "同步店铺");
-                Assert.Equal("网站上的", Scalar("SELECT item_name FROM item WHERE iid = '1001'"));
-                Assert.Null(Scalar("SELECT loc_id FROM item WHERE item_name = '网站上没有'"));
-                Assert.NotNull(Scalar("SELECT loc_id FROM item WHERE item_name = '本地商品'"));
+                Assert.Equal("网站上的", App.Scalar("SELECT item_name FROM item WHERE iid = '1001'"));
+                Assert.Null(App.Scalar("SELECT loc_id FROM item WHERE item_name = '网站上没有'"));
+                Assert.NotNull(App.Scalar("SELECT loc_id FROM item WHERE item_name = '本地商品'"));
             }
         }
 
@@ -157,7 +139,7 @@ namespace GalveVan.Tests
             {
                 Assert.Equal("店铺分类 0", app.NodeText("店铺分类"));
                 app.Click("menuStrip1", "商品", "下载");
-                Assert.Contains("失败", LastLog(app));
+                Assert.Contains("失败", App.LogText());
             }
         }
     }

@@ -12,31 +12,13 @@ namespace GalveVan.Tests
 {
     public class OrganizeTests
     {
-        private static object Scalar(string sql, params object[] args)
-        {
-            return Db.Scalar(sql, args);
-        }
-
         private static void AnswerTarget(string node)
         {
             App.Answer<CategoryTree>(delegate(CategoryTree dialog)
             {
-                foreach (TreeNode n in Flatten(dialog.tree.Nodes)) if (Utils.GetKey(n.Text) == node) dialog.tree.SelectedNode = n;
+                dialog.tree.SelectedNode = App.Find(dialog.tree.Nodes, node);
                 dialog.AcceptButton.PerformClick();
             });
-        }
-
-        private static List<TreeNode> Flatten(TreeNodeCollection nodes)
-        {
-            List<TreeNode> all = new List<TreeNode>();
-            foreach (TreeNode n in nodes) { all.Add(n); all.AddRange(Flatten(n.Nodes)); }
-            return all;
-        }
-
-        private static string Log()
-        {
-            foreach (Form f in Application.OpenForms) if (f is ItemLogForm) return ((ItemLogForm)f).textLog.Text;
-            return null;
         }
 
         [Fact]
@@ -52,14 +34,14 @@ namespace GalveVan.Tests
                 app.SelectRows(0);
                 AnswerTarget("仓库中的商品");
                 app.Click("menuStrip1", "商品", "移动商品");
-                Assert.Equal(3L, Scalar("SELECT catelogtype FROM item WHERE loc_id = 1"));
-                Assert.Equal(1L, Scalar("SELECT Loc_edit FROM item WHERE loc_id = 1"));
-                Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM item_cat"));
+                Assert.Equal(3L, App.Scalar("SELECT catelogtype FROM item WHERE loc_id = 1"));
+                Assert.Equal(1L, App.Scalar("SELECT Loc_edit FROM item WHERE loc_id = 1"));
+                Assert.Equal(0L, App.Scalar("SELECT COUNT(*) FROM item_cat"));
                 Assert.Equal("乙", app.List.Items[0].Text);
                 app.SelectRows(0);
                 AnswerTarget("本地商品");
                 app.Click("menuStrip1", "商品", "移动商品");
-                Assert.Equal("乙：商品已在目标分类中\n", Log().Replace("\r", ""));
+                Assert.Equal("乙：商品已在目标分类中\n", App.LogText().Replace("\r", ""));
             }
         }
 
@@ -73,9 +55,9 @@ namespace GalveVan.Tests
                 app.SelectRows(0);
                 AnswerTarget("特价");
                 app.Click("contextMenuStrip1", "复制商品");
-                Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM item"));
-                Assert.Equal("0", Scalar("SELECT iid FROM item WHERE loc_id = 2"));
-                Assert.Equal(2L, Scalar("SELECT catelogtype FROM item WHERE loc_id = 2"));
+                Assert.Equal(2L, App.Scalar("SELECT COUNT(*) FROM item"));
+                Assert.Equal("0", App.Scalar("SELECT iid FROM item WHERE loc_id = 2"));
+                Assert.Equal(2L, App.Scalar("SELECT catelogtype FROM item WHERE loc_id = 2"));
                 Assert.Equal("特价 1", app.NodeText("特价"));
             }
         }
@@ -89,13 +71,13 @@ namespace GalveVan.Tests
                 app.Choose("仓库中的商品");
                 app.SelectRows(0);
                 app.Click("menuStrip1", "商品", "商品上架");
-                Assert.Equal(2L, Scalar("SELECT catelogtype FROM item"));
-                Assert.Equal(1L, Scalar("SELECT Loc_edit FROM item"));
+                Assert.Equal(2L, App.Scalar("SELECT catelogtype FROM item"));
+                Assert.Equal(1L, App.Scalar("SELECT Loc_edit FROM item"));
                 Assert.Equal(0, app.List.Items.Count);
                 app.Choose("出售中的商品");
                 app.SelectRows(0);
                 app.Click("contextMenuStrip1", "商品下架");
-                Assert.Equal(3L, Scalar("SELECT catelogtype FROM item"));
+                Assert.Equal(3L, App.Scalar("SELECT catelogtype FROM item"));
             }
         }
 
@@ -108,7 +90,7 @@ namespace GalveVan.Tests
                 app.Choose("仓库中的商品");
                 app.Call("MenuItem_edit_select_all_Click", null, null);
                 app.Click("menuStrip1", "商品", "商品上架");
-                Assert.Equal(51L, Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 2"));
+                Assert.Equal(51L, App.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 2"));
                 Assert.Equal("出售中的商品 51", app.NodeText("出售中的商品"));
             }
         }
@@ -126,23 +108,23 @@ namespace GalveVan.Tests
                 app.SelectRows(0);
                 App.AnswerMessage(DialogResult.OK);
                 app.Click("menuStrip1", "商品", "删除商品");
-                Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM item_cat"));
-                Assert.Equal(1L, Scalar("SELECT catelogtype FROM item"));
+                Assert.Equal(0L, App.Scalar("SELECT COUNT(*) FROM item_cat"));
+                Assert.Equal(1L, App.Scalar("SELECT catelogtype FROM item"));
                 app.Choose("本地商品");
                 app.SelectRows(0);
                 App.AnswerMessage(DialogResult.OK);
                 app.List.Focus();
                 app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Delete));
-                Assert.Equal(6L, Scalar("SELECT catelogtype FROM item"));
+                Assert.Equal(6L, App.Scalar("SELECT catelogtype FROM item"));
                 app.Choose("回收站");
                 app.SelectRows(0);
                 App.AnswerMessage(DialogResult.Cancel);
                 app.Click("contextMenuStrip1", "删除商品");
-                Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM item"));
+                Assert.Equal(1L, App.Scalar("SELECT COUNT(*) FROM item"));
                 app.SelectRows(0);
                 App.AnswerMessage(DialogResult.OK);
                 app.Click("contextMenuStrip1", "删除商品");
-                Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM item"));
+                Assert.Equal(0L, App.Scalar("SELECT COUNT(*) FROM item"));
             }
         }
 
@@ -155,18 +137,17 @@ namespace GalveVan.Tests
                 app.Choose("回收站");
                 app.SelectRows(0);
                 app.Click("menuStrip1", "商品", "还原");
-                Assert.Equal(3L, Scalar("SELECT catelogtype FROM item WHERE loc_id = 1"));
-                Assert.Equal(6L, Scalar("SELECT catelogtype FROM item WHERE loc_id = 2"));
+                Assert.Equal(3L, App.Scalar("SELECT catelogtype FROM item WHERE loc_id = 1"));
+                Assert.Equal(6L, App.Scalar("SELECT catelogtype FROM item WHERE loc_id = 2"));
                 app.TreeMenu("全部还原");
-                Assert.Equal(1L, Scalar("SELECT catelogtype FROM item WHERE loc_id = 2"));
+                Assert.Equal(1L, App.Scalar("SELECT catelogtype FROM item WHERE loc_id = 2"));
                 Assert.Equal("回收站 0", app.NodeText("回收站"));
             }
         }
 
         private static void Drop(App app, string node)
         {
-            TreeNode target = null;
-            foreach (TreeNode n in Flatten(app.Tree.Nodes)) if (Utils.GetKey(n.Text) == node) target = n;
+            TreeNode target = App.Find(app.Tree.Nodes, node);
             Point p = app.Tree.PointToScreen(new Point(target.Bounds.X + 4, target.Bounds.Y + 4));
             DragEventArgs e = new DragEventArgs(null, 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.Move);
             app.Call("lorbefenTree1_DragOver", null, e);
@@ -194,17 +175,17 @@ namespace GalveVan.Tests
                 app.SelectRows(0);
                 StartDrag(app);
                 Drop(app, "回收站");
-                Assert.Equal(6L, Scalar("SELECT catelogtype FROM item WHERE loc_id = 1"));
+                Assert.Equal(6L, App.Scalar("SELECT catelogtype FROM item WHERE loc_id = 1"));
                 app.Choose("本地商品");
                 app.SelectRows(0);
                 StartDrag(app);
                 Drop(app, "仓库中的商品");
-                Assert.Equal(3L, Scalar("SELECT catelogtype FROM item WHERE loc_id = 2"));
+                Assert.Equal(3L, App.Scalar("SELECT catelogtype FROM item WHERE loc_id = 2"));
                 app.Choose("本地商品");
                 app.SelectRows(0);
                 StartDrag(app);
                 Drop(app, "夏装");
-                Assert.Equal(4L, Scalar("SELECT COUNT(*) FROM item"));
+                Assert.Equal(4L, App.Scalar("SELECT COUNT(*) FROM item"));
                 Assert.Equal("夏装 1", app.NodeText("夏装"));
             }
         }
@@ -223,29 +204,29 @@ namespace GalveVan.Tests
                 app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.X));
                 app.Choose("仓库中的商品");
                 app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.V));
-                Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 3"));
+                Assert.Equal(2L, App.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 3"));
                 Assert.Equal(1, Item.GetRedoOrUnDo());
                 app.Click("menuStrip1", "编辑", "撤销");
 
-                Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 3"));
+                Assert.Equal(0L, App.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 3"));
                 Assert.Equal(0, Item.GetRedoOrUnDo());
                 app.Call("MenuItem_edit_MouseEnter", null, null);
                 Assert.False(app.Get<ToolStripMenuItem>("MenuItem_edit_undo").Enabled);
                 Assert.True(app.Get<ToolStripMenuItem>("MenuItem_edit_redo").Enabled);
                 Assert.False(app.Get<ToolStripMenuItem>("MenuItem_edit_paste").Enabled);
                 app.Click("menuStrip1", "编辑", "重做");
-                Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 3"));
+                Assert.Equal(2L, App.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 3"));
                 app.Choose("本地商品");
                 app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.A));
                 app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.C));
                 app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.V));
-                Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 1"));
+                Assert.Equal(2L, App.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 1"));
                 Assert.Equal("本地商品 2", app.NodeText("本地商品"));
                 app.Choose("出售中的商品");
                 app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.V));
-                Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 2"));
+                Assert.Equal(1L, App.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 2"));
                 app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.Z));
-                Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 2"));
+                Assert.Equal(0L, App.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 2"));
             }
         }
 

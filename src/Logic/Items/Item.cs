@@ -286,8 +286,7 @@ namespace GalveVan.Logic.Items
         /// <summary>尚未上传的在线商品数（新建或本地有变更）。</summary>
         public void GetUploadInfo(ref int count)
         {
-            count = Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype IN (@p0,@p1) AND (Loc_edit = 1 OR iid = '0')",
-                (int)CateLogType.INSTOCK, (int)CateLogType.FORSALE));
+            count = ItemSync.PendingUploads().Count;
         }
 
         /// <summary>从数据库重新读取商品图片。</summary>

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using GalveVan.Lib.Util;
 using GalveVan.Logic.Classes;
 using GalveVan.Logic.Items;
-using GalveVan.Logic.ScTemplate;
 using GalveVan.UI.DataGridUI;
 
 namespace GalveVan.UI.Batch
@@ -81,12 +80,9 @@ namespace GalveVan.UI.Batch
 
         private static ComboBox FromStore(string sql)
         {
-            List<object> items = new List<object>();
-            foreach (Dictionary<string, object> row in Db.Rows(sql))
-            {
-                items.Add(new Items.ItemDetail.Choice(Convert.ToString(row["id"]), (string)row["name"]));
-            }
-            return items.Count == 0 ? Choices("(无)") : Choices(items.ToArray());
+            ComboBox box = Items.ItemDetail.List();
+            Items.ItemDetail.Fill(box, sql, "");
+            return box;
         }
 
         private static string Id(Control box)
@@ -128,13 +124,9 @@ namespace GalveVan.UI.Batch
                 case ItemProperty.Paidby:
                     Control payer = Input("运费承担", Choices("卖家", "买家"));
                     Input("平邮", new TextBox()); Input("快递", new TextBox()); Input("EMS", new TextBox());
-                    List<object> templates = new List<object>();
-                    templates.Add(new Items.ItemDetail.Choice("", "(不使用)"));
-                    foreach (ShippingCostTemplate t in Logic.Model.Model.SCTEmplateList)
-                    {
-                        templates.Add(new Items.ItemDetail.Choice(t.Scid.Value, t.Name));
-                    }
-                    Input("物流设置", Choices(templates.ToArray()));
+                    ComboBox templates = Items.ItemDetail.List();
+                    Items.ItemDetail.FillTemplates(templates, "");
+                    Input("物流设置", templates);
                     fill["new_paidby"] = delegate(Item i) { return payer.Text; };
                     break;
                 case ItemProperty.ItemDesc:

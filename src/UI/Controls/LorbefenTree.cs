@@ -200,9 +200,7 @@ namespace GalveVan.UI.Controls
                 // 节点文字被外部改过（如重命名）时以新文字为名称。
                 string name = node.Text == node.Name ? tag.Name : node.Text;
                 tag.Name = name;
-                int count = tag.DetailType == CateLogType.RECYCLE ? Item.GetRecycleItems().Count
-                    : tag.DetailType == CateLogType.违规下架 ? Item.GetIllegalItems().Count
-                    : new Item().SelectItemsByCatID(tag.LCID, tag.DetailType).Count;
+                int count = new Item().SelectItemsByCatID(tag.LCID, tag.DetailType).Count;
                 node.Text = node.Name = name + " " + count;
                 Describe(node.Nodes);
             }

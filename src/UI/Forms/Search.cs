@@ -48,9 +48,7 @@ namespace GalveVan.UI.Forms
                 ListItems = new Item().SearchItems(criteria);
                 return;
             }
-            List<Item> all = category.DetailType == CateLogType.RECYCLE ? Item.GetRecycleItems()
-                : category.DetailType == CateLogType.违规下架 ? Item.GetIllegalItems()
-                : new Item().SelectItemsByCatID(category.LCID, category.DetailType);
+            List<Item> all = new Item().SelectItemsByCatID(category.LCID, category.DetailType);
             ListItems = all.FindAll(delegate(Item i) { return i.item_name.Value.Contains(criteria.key); });
         }
     }

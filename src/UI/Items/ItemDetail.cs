@@ -79,7 +79,7 @@ namespace GalveVan.UI.Items
             ShowShelfDecisionControls(false);
         }
 
-        private static ComboBox List()
+        internal static ComboBox List()
         {
             ComboBox box = new ComboBox();
             box.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -136,13 +136,7 @@ namespace GalveVan.UI.Items
             List<Category> cats = item.loc_id == 0 ? item.Item_Cats : Item.GetCategorysForItem(item.loc_id);
             Category shop = cats.Find(delegate(Category c) { return c.Type == 3; });
             Fill(shopCat, "SELECT lcid AS id, name FROM category WHERE type = 3 ORDER BY lcid", shop == null ? "" : shop.Lcid.ToString());
-            template.Items.Clear();
-            template.Items.Add(new Choice("", "(不使用)"));
-            foreach (ShippingCostTemplate t in Logic.Model.Model.SCTEmplateList)
-            {
-                template.Items.Add(new Choice(t.Scid.Value, t.Name));
-            }
-            Select(template, item.scid.Value);
+            FillTemplates(template, item.scid.Value);
             title.Text = item.item_name.Value;
             price.Text = item.item_price == 0 ? "" : (item.item_price / 100m).ToString(CultureInfo.InvariantCulture);
             count.Text = item.item_count.ToString();
@@ -166,7 +160,20 @@ namespace GalveVan.UI.Items
             loading = false;
         }
 
-        private static void Fill(ComboBox box, string sql, string selected)
+        /// <summary>运费模板，第一项为“(不使用)”。</summary>
+        internal static void FillTemplates(ComboBox box, string selected)
+        {
+            box.Items.Clear();
+            box.Items.Add(new Choice("", "(不使用)"));
+            foreach (ShippingCostTemplate t in Logic.Model.Model.SCTEmplateList)
+            {
+                box.Items.Add(new Choice(t.Scid.Value, t.Name));
+            }
+            Select(box, selected);
+        }
+
+        /// <summary>由 SQL（id、name 两列）填充，第一项为“(无)”。</summary>
+        internal static void Fill(ComboBox box, string sql, string selected)
         {
             box.Items.Clear();
             box.Items.Add(new Choice("", "(无)"));
