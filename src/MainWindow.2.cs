@@ -946,6 +946,7 @@ namespace GalveVan
             // descriptions are refreshed afterwards so counts update.
             CategoryManager.EmptyGarbage();
             lorbefenTree1.ChangeDescForNodes();
+            lorbefenTree1_CategoryChosen(_cachedCategory, false);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace GalveVan
 					// The second argument is 1 for local and 2 for template categories, matching
 					// the two branches. The node is removed only after the delete call returns.
 					CategoryManager.DeleteCategory(this.lorbefenTree1.GetSelectedNodeTag().LCID, 1);
-					this.lorbefenTree1.Nodes.Remove(this.lorbefenTree1.SelectedNode);
+					this.lorbefenTree1.SelectedNode.Remove();
 				}
 			}
 			if (nt.DetailType == CateLogType.TEMPLATE)
@@ -44,7 +44,7 @@ namespace GalveVan
 				if (DialogResult.OK == MessageBox.Show(sb.ToString(), "商铺管家", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning))
 				{
 					CategoryManager.DeleteCategory(this.lorbefenTree1.GetSelectedNodeTag().LCID, 2);
-					this.lorbefenTree1.Nodes.Remove(this.lorbefenTree1.SelectedNode);
+					this.lorbefenTree1.SelectedNode.Remove();
 				}
 			}
 			// The node descriptions are refreshed even when the user cancels.
@@ -745,9 +745,9 @@ namespace GalveVan
 				int updateItemsCount = 0;
 				Item t = new Item();
 				t.GetUploadInfo(ref updateItemsCount);
-				// The unsynced-changes warning appears only when GetUploadInfo reports more than
-				// one changed item. Its answer overwrites e.Cancel from the first dialog.
-				if (updateItemsCount > 1)
+				// The unsynced-changes warning appears when GetUploadInfo reports at least one
+				// changed item. Its answer overwrites e.Cancel from the first dialog.
+				if (updateItemsCount > 0)
 				{
 					txt = "您对在线商品进行了变更，但是这些信息尚未与线上信息进行同步。建议您先进行上传操作";
 

@@ -33,7 +33,11 @@ namespace GalveVan
 			Import,
 			ShopInfoUploading,
 			StockInfoUploading,
-			Download, Upload, StoreSync, ClassSync, Normal
+			Download,
+			Upload,
+			StoreSync,
+			ClassSync,
+			Normal
 		}
 
         private void timer1_Tick(object sender, EventArgs e)
@@ -486,9 +490,13 @@ namespace GalveVan
         private void MenuItem_commodity_MouseEnter(object sender, System.EventArgs e)
         {
             // With nothing selected, only these six entries are disabled and the method returns.
-            // The remaining entries keep whatever state the previous hover left them in.
+            // The remaining entries are enabled again, whatever the previous hover left.
             if (lorbefenItemList1.SelectedIndices.Count == 0)
             {
+                foreach (ToolStripItem ts in this.MenuItem_commodity.DropDownItems)
+                {
+                    ts.Enabled = true;
+                }
                 MenuItem_commodity_delete.Enabled = false;
                 MenuItem_commodity_move.Enabled = false;
                 MenuItem_commodity_copy.Enabled = false;

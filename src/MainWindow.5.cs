@@ -168,6 +168,7 @@ namespace GalveVan
             PositionSubWindow(this, diagCreateItem);
             diagCreateItem.ShowDialog();
             diagCreateItem = null;
+            if (itemDetail1.Item.loc_id == item.loc_id) lorbefenItemList1_ItemChosen(item);
         }
 
         /// <summary>以选中的模板为内容新建一个商品（不是模板），模板保持不变。</summary>

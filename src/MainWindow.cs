@@ -28,12 +28,13 @@ public partial class MainWindow : Form {
       }
 
       NodeTag selectedNode = lorbefenTree1.GetSelectedNodeTag();
-      // Move and copy are only offered from these four category kinds. Other node kinds fall
+      // Move and copy are only offered from these five category kinds. Other node kinds fall
       // through silently.
       if (selectedNode.DetailType != CateLogType.CateLog_basic
         && selectedNode.DetailType != CateLogType.CateLog_sell
         && selectedNode.DetailType != CateLogType.CateLog_stock
-        && selectedNode.DetailType != CateLogType.CateLog_innershop) {
+        && selectedNode.DetailType != CateLogType.CateLog_innershop
+        && selectedNode.DetailType != CateLogType.MODELCATEGORY) {
         return;
       }
 
@@ -94,7 +95,8 @@ public partial class MainWindow : Form {
       if (selectedNode.DetailType != CateLogType.CateLog_basic
         && selectedNode.DetailType != CateLogType.CateLog_sell
         && selectedNode.DetailType != CateLogType.CateLog_stock
-        && selectedNode.DetailType != CateLogType.CateLog_innershop) {
+        && selectedNode.DetailType != CateLogType.CateLog_innershop
+        && selectedNode.DetailType != CateLogType.MODELCATEGORY) {
         return;
       }
 

@@ -27,9 +27,11 @@ namespace GalveVan.Tests
             using (App app = new App())
             {
                 App.Sql("INSERT INTO item (catelogtype, item_name, iid, Loc_edit) VALUES (2, '旧标题', '5', 0)");
+                ItemDetail pane = app.Get<ItemDetail>("itemDetail1");
+                pane.title.Text = "无商品";
+                Assert.False(pane.button_save_basic_info.Enabled);
                 app.Choose("出售中的商品");
                 app.SelectRows(0);
-                ItemDetail pane = app.Get<ItemDetail>("itemDetail1");
                 pane.title.Text = "新标题";
                 pane.price.Text = "3.5";
                 pane.itemClass.SelectedIndex = pane.itemClass.FindStringExact("女装");
@@ -128,6 +130,7 @@ namespace GalveVan.Tests
                 app.Click("menuStrip1", "商品", "编辑");
                 Assert.Equal("改后", App.Scalar("SELECT item_name FROM item"));
                 Assert.Equal("改后", app.List.Items[0].Text);
+                Assert.Equal("改后", app.Get<ItemDetail>("itemDetail1").title.Text);
                 Assert.Equal(1, Application.OpenForms.Count);
             }
         }
@@ -176,10 +179,12 @@ namespace GalveVan.Tests
                 App.AnswerMessage(DialogResult.OK);
                 app.TreeMenu("删除分类");
                 Assert.Null(App.Scalar("SELECT name FROM category WHERE lcid = @p0", lcid));
+                Assert.Null(App.Find(app.Tree.Nodes, "春夏装"));
                 Assert.Equal("本地商品 1", app.NodeText("本地商品"));
                 app.Choose("回收站");
                 app.TreeMenu("清空回收站");
                 Assert.Equal(1L, App.Scalar("SELECT COUNT(*) FROM item"));
+                Assert.Equal(0, app.List.Items.Count);
                 TextInputForm empty = new TextInputForm("名称");
                 empty.NewName = "  ";
                 Assert.False(empty.AcceptButton is Button && ((Button)empty.AcceptButton).Enabled);
@@ -192,7 +197,7 @@ namespace GalveVan.Tests
             using (App app = new App())
             {
                 bool shown = false;
-                App.Answer<AboutForm>(delegate(AboutForm f) { shown = true; f.Close(); });
+                App.Answer<AboutForm>(delegate(AboutForm f) { shown = f.Controls[2].Text.StartsWith("GalveVan\n"); f.Close(); });
                 app.Click("menuStrip1", "帮助", "关于");
                 Assert.True(shown);
             }

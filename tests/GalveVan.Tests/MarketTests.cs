@@ -123,7 +123,7 @@ namespace GalveVan.Tests
         {
             using (App app = new App())
             {
-                App.Sql("INSERT INTO item (catelogtype, item_name, Loc_edit) VALUES (2, 'a', 1), (3, 'b', 1)");
+                App.Sql("INSERT INTO item (catelogtype, item_name, Loc_edit) VALUES (2, 'a', 1)");
                 string question = null;
                 App.Answer<Warning>(delegate(Warning w) { question = w.Controls[1].Text; w.DialogResult = DialogResult.No; });
                 app.Window.Close();

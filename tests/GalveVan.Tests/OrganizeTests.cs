@@ -26,8 +26,8 @@ namespace GalveVan.Tests
         {
             using (App app = new App())
             {
-                App.Sql("INSERT INTO category (lcid, parent, name, type) VALUES (50, 0, '夏装', 1)");
-                App.Sql("INSERT INTO item (catelogtype, item_name, Loc_edit) VALUES (1, '甲', 0), (1, '乙', 0)");
+                App.Sql("INSERT INTO category (lcid, parent, name, type) VALUES (50, 0, '夏装', 1), (60, 0, '常用', 2)");
+                App.Sql("INSERT INTO item (catelogtype, item_name, Loc_edit, item_status) VALUES (1, '甲', 0, 0), (1, '乙', 0, 0), (5, '模', 0, 1)");
                 App.Sql("INSERT INTO item_cat VALUES (1, 50, 1)");
                 app.Tree.Init();
                 app.Choose("本地商品");
@@ -42,6 +42,11 @@ namespace GalveVan.Tests
                 AnswerTarget("本地商品");
                 app.Click("menuStrip1", "商品", "移动商品");
                 Assert.Equal("乙：商品已在目标分类中\n", App.LogText().Replace("\r", ""));
+                app.Choose("商品模板");
+                app.SelectRows(0);
+                AnswerTarget("常用");
+                app.Click("menuStrip1", "商品", "移动商品");
+                Assert.Equal(60L, App.Scalar("SELECT lcid FROM item_cat WHERE loc_id = 3"));
             }
         }
 
@@ -273,6 +278,14 @@ namespace GalveVan.Tests
                 Assert.True(Enabled(app, "contextMenuStrip1", "还原"));
                 Assert.False(Enabled(app, "contextMenuStrip1", "移动商品"));
                 Assert.True(Enabled(app, "contextMenuStrip1", "删除商品"));
+                app.Call("MenuItem_commodity_MouseEnter", null, null);
+                TreeNode local = App.Find(app.Tree.Nodes, "本地商品");
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(app.Tree,
+                    new object[] { new MouseEventArgs(MouseButtons.Right, 1, local.Bounds.X + 2, local.Bounds.Y + 2, 0) });
+                Assert.Same(local, app.Tree.SelectedNode);
+                app.Call("MenuItem_commodity_MouseEnter", null, null);
+                Assert.True(Enabled(app, "MenuItem_commodity", "搜索商品"));
+                Assert.False(Enabled(app, "MenuItem_commodity", "移动商品"));
             }
         }
     }

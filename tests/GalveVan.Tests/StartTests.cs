@@ -18,10 +18,13 @@ namespace GalveVan.Tests
                     DateTime.Now.AddHours(-2).AddMinutes(-3).ToString("s"));
                 App.Sql("INSERT INTO item (catelogtype, item_name, item_quality) VALUES (1, '裙子', 1)");
                 App.Sql("INSERT INTO item_cat VALUES (2, 50, 1)");
+                App.Sql("INSERT INTO item (catelogtype, item_name, item_status) VALUES (5, '模板', 1)");
+                App.Sql("INSERT INTO item_cat SELECT 3, lcid, 3 FROM category WHERE name = '新品'");
                 app.Tree.Init();
                 Assert.Equal("本地商品 2", app.NodeText("本地商品"));
                 Assert.Equal("夏装 1", app.NodeText("夏装"));
-                Assert.Equal("新品 0", app.NodeText("新品"));
+                Assert.Equal("新品 1", app.NodeText("新品"));
+                Assert.Equal("店铺分类 1", app.NodeText("店铺分类"));
                 app.Choose("本地商品");
                 Assert.Equal(2, app.List.Items.Count);
                 ListViewItem row = app.List.Items[0];

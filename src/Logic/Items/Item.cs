@@ -208,8 +208,7 @@ namespace GalveVan.Logic.Items
             }
             if (type == CateLogType.SC)
             {
-                return Query("WHERE catelogtype IN (@p0,@p1) AND loc_id IN (SELECT loc_id FROM item_cat WHERE type = 3)",
-                    (int)CateLogType.INSTOCK, (int)CateLogType.FORSALE);
+                return Query("WHERE catelogtype <> @p0 AND loc_id IN (SELECT loc_id FROM item_cat WHERE type = 3)", (int)CateLogType.RECYCLE);
             }
             return Query("WHERE catelogtype = @p0", (int)type);
         }

@@ -215,10 +215,11 @@ namespace GalveVan.UI.Controls
             }
         }
 
-        protected override void OnNodeMouseClick(TreeNodeMouseClickEventArgs e)
+        /// <summary>右键先选中光标下的节点，右键菜单按它显示条目。</summary>
+        protected override void OnMouseDown(MouseEventArgs e)
         {
-            base.OnNodeMouseClick(e);
-            if (e.Button == MouseButtons.Right) SelectedNode = e.Node;
+            if (e.Button == MouseButtons.Right && GetNodeAt(e.Location) != null) SelectedNode = GetNodeAt(e.Location);
+            base.OnMouseDown(e);
         }
     }
 }

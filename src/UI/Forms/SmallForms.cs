@@ -119,7 +119,7 @@ namespace GalveVan.UI.Forms
             : base("关于", 320, 120)
         {
             Label label = new Label();
-            label.Text = "有啊店铺助手\n版本 " + typeof(AboutForm).Assembly.GetName().Version;
+            label.Text = Application.ProductName + "\n版本 " + typeof(AboutForm).Assembly.GetName().Version;
             label.SetBounds(12, 12, 296, 50);
             Controls.Add(label);
             cancel.Visible = false;

@@ -104,7 +104,8 @@ namespace GalveVan.UI.Items
 
         private void Changed(object sender, EventArgs e)
         {
-            if (!loading) savebtnState = SaveButtonState.dataMaybeChanged;
+            // 未设置商品时（下拉框尚未填充）不可保存
+            if (!loading && itemClass.Items.Count > 0) savebtnState = SaveButtonState.dataMaybeChanged;
         }
 
         public Item Item
