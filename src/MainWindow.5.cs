@@ -179,6 +179,7 @@ namespace GalveVan
                 return;
             }
             Item item = Item.Load((lorbefenItemList1.Items[lorbefenItemList1.SelectedIndices[0]].Tag as Item).loc_id);
+            item.Item_Cats = Item.GetCategorysForTemplate(item.loc_id).FindAll(delegate(Category c) { return c.Type == 3; });
             item.loc_id = 0;
             item.iid.Value = "0";
             item.item_status = 0;

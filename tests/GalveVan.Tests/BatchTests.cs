@@ -75,6 +75,9 @@ namespace GalveVan.Tests
                 Assert.Equal(700L, Db.Scalar("SELECT item_price FROM item WHERE loc_id = 1"));
                 Assert.Equal(300L, Db.Scalar("SELECT item_price FROM item WHERE loc_id = 2"));
                 Assert.Equal(2, app.List.SelectedIndices.Count);
+                AnswerBatch("运费承担=买家;平邮=abc;快递=1;EMS=x", true);
+                app.Click("menuStrip1", "批量", "运费承担");
+                Assert.Equal("", Db.Scalar("SELECT vt_item_shipping_cost FROM item WHERE loc_id = 2"));
             }
         }
 
@@ -91,6 +94,9 @@ namespace GalveVan.Tests
                     Assert.Equal("如实描述;假一赔三;", host.itemListView.Rows[0].Cells[5].Value);
                     host.ok.PerformClick();
                 });
+                app.Click("contextMenuStrip1", "批量编辑", "消费者保障");
+                Assert.Equal(5L, Db.Scalar("SELECT xb FROM item WHERE loc_id = 2"));
+                App.Answer<BatchHostWindow>(delegate(BatchHostWindow host) { host.ok.PerformClick(); });
                 app.Click("contextMenuStrip1", "批量编辑", "消费者保障");
                 Assert.Equal(5L, Db.Scalar("SELECT xb FROM item WHERE loc_id = 2"));
                 foreach (string icid in new string[] { "101", "" })

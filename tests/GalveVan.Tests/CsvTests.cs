@@ -36,7 +36,7 @@ namespace GalveVan.Tests
                 string file = Path.Combine(app.Dir, "backup.csv");
                 App.Sql("INSERT INTO category (lcid, parent, name, type) VALUES (50, 0, '夏装', 1)");
                 App.Sql("INSERT INTO item (catelogtype, item_name, item_desc, iid, Loc_edit) VALUES (1, '甲, \"引号\"', '一行\n二行', '0', 1), (3, '乙', '', '42', 0)");
-                App.Sql("INSERT INTO item_cat VALUES (1, 50, 1), (2, (SELECT lcid FROM category WHERE name = '特价'), 3)");
+                App.Sql("INSERT INTO item_cat VALUES (1, 50, 1), (1, 0, 1), (2, (SELECT lcid FROM category WHERE name = '特价'), 3)");
                 AnswerFile(file);
                 app.Click("menuStrip1", "数据", "备份");
                 Assert.Equal(3, Csv.Read(File.ReadAllText(file)).Count);
@@ -50,6 +50,7 @@ namespace GalveVan.Tests
                 Assert.Equal(0L, App.Scalar("SELECT Loc_edit FROM item WHERE catelogtype = 3"));
                 Assert.Equal("夏装 1", app.NodeText("夏装"));
                 Assert.Equal("特价 1", app.NodeText("特价"));
+                Assert.Equal(2L, App.Scalar("SELECT COUNT(*) FROM item_cat"));
             }
         }
 
@@ -79,9 +80,10 @@ namespace GalveVan.Tests
             using (App app = new App())
             {
                 string file = Path.Combine(app.Dir, "templates.csv");
-                File.WriteAllText(file, "item_name,item_price,categories\n模板甲,500,2:常用\n");
-                AnswerFile(file);
+                File.WriteAllText(file, "item_name,item_price,categories\n模板甲,500,2:常用|3:特价\n太贵,99999999999,\n");
+                string[] said = AnswerFile(file);
                 app.Click("menuStrip1", "模板", "导入模板");
+                Assert.StartsWith("导入 1 个商品，略过 1 行：第 3 行", said[0]);
                 Assert.Equal("常用 1", app.NodeText("常用"));
                 Assert.Equal(1L, App.Scalar("SELECT item_status FROM item"));
                 app.Choose("商品模板");
@@ -89,11 +91,12 @@ namespace GalveVan.Tests
                 App.Answer<CreateItem>(delegate(CreateItem dialog)
                 {
                     Assert.Equal("模板甲", dialog.detail.title.Text);
+                    Assert.Equal("特价", dialog.detail.shopCat.Text);
                     dialog.detail.onSale.Checked = true;
                     dialog.AcceptButton.PerformClick();
                 });
                 app.Click("menuStrip1", "模板", "模板建商品");
-                Assert.Equal("20500", App.Scalar("SELECT catelogtype || item_status || item_price FROM item WHERE loc_id = 2"));
+                Assert.Equal("20500特价", App.Scalar("SELECT catelogtype || item_status || item_price || name FROM item JOIN item_cat USING (loc_id) JOIN category USING (lcid) WHERE loc_id = 2"));
                 Assert.Equal("商品模板 1", app.NodeText("商品模板"));
             }
         }

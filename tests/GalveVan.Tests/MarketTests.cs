@@ -44,7 +44,9 @@ namespace GalveVan.Tests
             {
                 App.Sql("INSERT INTO item (catelogtype, item_name, Loc_edit) VALUES (2, '手机', 1), (3, '', 1), (1, '本地', 1)");
                 App.Sql("INSERT INTO item_cat VALUES (1, (SELECT lcid FROM category WHERE name = '新品'), 3)");
+                Item.Record(new List<int> { 1 }, delegate { });
                 app.Click("toolStripWithTransparentLabel1", "上传");
+                Assert.Equal(-1, Item.GetRedoOrUnDo());
                 Assert.Equal("1001", App.Scalar("SELECT iid FROM item WHERE loc_id = 1"));
                 Assert.Equal(0L, App.Scalar("SELECT Loc_edit FROM item WHERE loc_id = 1"));
                 string log = App.LogText();
@@ -97,12 +99,13 @@ namespace GalveVan.Tests
             using (App app = new App())
             {
                 Remote("网站上的", "instock");
-                App.Sql("INSERT INTO item (catelogtype, item_name, iid, Loc_edit) VALUES (3, '本地改过', '1001', 1), (2, '网站上没有', '999', 0), (1, '本地商品', '0', 1)");
+                App.Sql("INSERT INTO item (catelogtype, item_name, iid, Loc_edit) VALUES (3, '本地改过', '1001', 1), (2, '网站上没有', '999', 0), (1, '本地商品', '0', 1), (3, '未上传', '0', 1)");
                 App.AnswerMessage(DialogResult.OK);
                 app.Click("toolStripWithTransparentLabel1", "同步店铺");
                 Assert.Equal("网站上的", App.Scalar("SELECT item_name FROM item WHERE iid = '1001'"));
                 Assert.Null(App.Scalar("SELECT loc_id FROM item WHERE item_name = '网站上没有'"));
                 Assert.NotNull(App.Scalar("SELECT loc_id FROM item WHERE item_name = '本地商品'"));
+                Assert.NotNull(App.Scalar("SELECT loc_id FROM item WHERE item_name = '未上传'"));
             }
         }
 

@@ -27,8 +27,8 @@ namespace GalveVan.Tests
             using (App app = new App())
             {
                 App.Sql("INSERT INTO category (lcid, parent, name, type) VALUES (50, 0, '夏装', 1), (60, 0, '常用', 2)");
-                App.Sql("INSERT INTO item (catelogtype, item_name, Loc_edit, item_status) VALUES (1, '甲', 0, 0), (1, '乙', 0, 0), (5, '模', 0, 1)");
-                App.Sql("INSERT INTO item_cat VALUES (1, 50, 1)");
+                App.Sql("INSERT INTO item (catelogtype, item_name, Loc_edit, item_status) VALUES (1, '甲', 0, 0), (1, '乙', 0, 0), (5, '模', 0, 1), (2, '售', 0, 0)");
+                App.Sql("INSERT INTO item_cat VALUES (1, 50, 1), (4, (SELECT lcid FROM category WHERE name = '新品'), 3)");
                 app.Tree.Init();
                 app.Choose("本地商品");
                 app.SelectRows(0);
@@ -36,7 +36,7 @@ namespace GalveVan.Tests
                 app.Click("menuStrip1", "商品", "移动商品");
                 Assert.Equal(3L, App.Scalar("SELECT catelogtype FROM item WHERE loc_id = 1"));
                 Assert.Equal(1L, App.Scalar("SELECT Loc_edit FROM item WHERE loc_id = 1"));
-                Assert.Equal(0L, App.Scalar("SELECT COUNT(*) FROM item_cat"));
+                Assert.Equal(0L, App.Scalar("SELECT COUNT(*) FROM item_cat WHERE loc_id = 1"));
                 Assert.Equal("乙", app.List.Items[0].Text);
                 app.SelectRows(0);
                 AnswerTarget("本地商品");
@@ -47,6 +47,11 @@ namespace GalveVan.Tests
                 AnswerTarget("常用");
                 app.Click("menuStrip1", "商品", "移动商品");
                 Assert.Equal(60L, App.Scalar("SELECT lcid FROM item_cat WHERE loc_id = 3"));
+                app.Choose("出售中的商品");
+                app.SelectRows(0);
+                AnswerTarget("仓库中的商品");
+                app.Click("menuStrip1", "商品", "移动商品");
+                Assert.Equal("新品", Item.Load(4).CatLine);
             }
         }
 
@@ -174,8 +179,13 @@ namespace GalveVan.Tests
             using (App app = new App())
             {
                 App.Sql("INSERT INTO category (lcid, parent, name, type) VALUES (50, 0, '夏装', 1)");
-                App.Sql("INSERT INTO item (catelogtype, item_name) VALUES (1, '甲'), (1, '乙'), (1, '丙')");
+                App.Sql("INSERT INTO item (catelogtype, item_name) VALUES (1, '甲'), (1, '乙'), (1, '丙'), (2, '售')");
                 app.Tree.Init();
+                app.Choose("出售中的商品");
+                app.SelectRows(0);
+                StartDrag(app);
+                Drop(app, "特价");
+                Assert.Equal(1L, App.Scalar("SELECT Loc_edit FROM item WHERE loc_id = 4"));
                 app.Choose("本地商品");
                 app.SelectRows(0);
                 StartDrag(app);
@@ -190,7 +200,7 @@ namespace GalveVan.Tests
                 app.SelectRows(0);
                 StartDrag(app);
                 Drop(app, "夏装");
-                Assert.Equal(4L, App.Scalar("SELECT COUNT(*) FROM item"));
+                Assert.Equal(5L, App.Scalar("SELECT COUNT(*) FROM item"));
                 Assert.Equal("夏装 1", app.NodeText("夏装"));
             }
         }
@@ -232,6 +242,9 @@ namespace GalveVan.Tests
                 Assert.Equal(1L, App.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 2"));
                 app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.Z));
                 Assert.Equal(0L, App.Scalar("SELECT COUNT(*) FROM item WHERE catelogtype = 2"));
+                app.Choose("回收站");
+                app.Call("MainWindow_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.V));
+                Assert.Equal(0, Item.GetRedoOrUnDo());
             }
         }
 

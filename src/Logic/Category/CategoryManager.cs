@@ -59,12 +59,16 @@ namespace GalveVan.Logic.Category
         {
             bool success = true;
             List<int> touched = Item.Ids(items);
+            if (items.TrueForAll(delegate(Item i) { return Check(to, toLcid, i, copy) != null; }))
+            {
+                return Transfer(from, to, items, fromLcid, toLcid, ids, copy, touched);
+            }
             Item.Record(touched, delegate { success = Transfer(from, to, items, fromLcid, toLcid, ids, copy, touched); });
             return success;
         }
 
         /// <summary>
-        /// 移动或复制商品到目标节点。跨种类时商品种类随之改变，放入在线种类的商品标记为待上传。
+        /// 移动或复制商品到目标节点。跨种类时商品种类随之改变，放入在线种类或店铺分类有变的在线商品标记为待上传。
         /// 无法处理的商品以“名称：原因”记入 ids，并返回 false。
         /// </summary>
         internal static bool Transfer(CateLogType from, CateLogType to, List<Item> items, int fromLcid, int toLcid, ArrayList ids, bool copy, List<int> touched)
@@ -98,9 +102,16 @@ namespace GalveVan.Logic.Category
                 }
                 if (kind != item.catelogtype)
                 {
-                    Db.Exec("DELETE FROM item_cat WHERE loc_id = @p0 AND type = @p1", item.loc_id, TypeOf(item.catelogtype));
+                    if (TypeOf(kind) != TypeOf(item.catelogtype))
+                    {
+                        Db.Exec("DELETE FROM item_cat WHERE loc_id = @p0 AND type = @p1", item.loc_id, TypeOf(item.catelogtype));
+                    }
                     Db.Exec("UPDATE item SET catelogtype = @p1, item_status = @p2, Loc_edit = CASE WHEN @p3 THEN 1 ELSE Loc_edit END WHERE loc_id = @p0",
                         item.loc_id, (int)kind, kind == CateLogType.TEMPLATE ? (int)ItemStatus.Draft : 0, IsOnline(kind) ? 1 : 0);
+                }
+                else if (IsOnline(kind) && (to == CateLogType.SC || from == CateLogType.SC && fromLcid != 0))
+                {
+                    Db.Exec("UPDATE item SET Loc_edit = 1 WHERE loc_id = @p0", item.loc_id);
                 }
                 if (toLcid != 0)
                 {

@@ -155,13 +155,13 @@ namespace GalveVan.Logic.Items
             return (added ? "已新增：" : "已更新：") + item.item_name.Value;
         }
 
-        /// <summary>删除网站上已没有的本地在线商品。</summary>
+        /// <summary>删除网站上已没有的本地在线商品；从未上传的商品保留。</summary>
         public static int RemoveMissing(List<string> iids)
         {
             int removed = 0;
             foreach (Item item in Item.Query("WHERE catelogtype IN (@p0,@p1,@p2)", (int)CateLogType.INSTOCK, (int)CateLogType.FORSALE, (int)CateLogType.违规下架))
             {
-                if (!iids.Contains(item.iid.Value))
+                if (item.iid.Value != "0" && !iids.Contains(item.iid.Value))
                 {
                     Db.Exec("DELETE FROM item_cat WHERE loc_id = @p0; DELETE FROM item WHERE loc_id = @p0", item.loc_id);
                     removed++;

@@ -244,7 +244,7 @@ namespace GalveVan.UI.Batch
             if (item.new_has_invoice_str == "有" || item.new_has_invoice_str == "没有") item.item_has_invoice = item.new_has_invoice_str == "有" ? 1 : 0;
             if (item.new_has_warrant == "有" || item.new_has_warrant == "没有") item.item_has_warranty = item.new_has_warrant == "有" ? 1 : 0;
             if (item.new_loc_is_recommand_str == "是" || item.new_loc_is_recommand_str == "否") item.loc_is_recommand = item.new_loc_is_recommand_str == "是" ? 1 : 0;
-            if (item.new_loc_xb != null)
+            if (!string.IsNullOrEmpty(item.new_loc_xb))
             {
                 item.xb = 0;
                 for (int bit = 0; bit < MainWindow.XbLabels.Length; bit++)
@@ -257,7 +257,7 @@ namespace GalveVan.UI.Batch
                 item.vt_item_shipping_cost.Value = "";
                 item.scid.Value = "";
             }
-            else if (item.new_paidby == "买家")
+            else if (item.new_paidby == "买家" && (Id(inputs["物流设置"]) != "" || Number(inputs["平邮"].Text, out n) && Number(inputs["快递"].Text, out n) && Number(inputs["EMS"].Text, out n)))
             {
                 item.scid.Value = Id(inputs["物流设置"]);
                 item.vt_item_shipping_cost.Value = item.scid.Value != "" ? "" : inputs["平邮"].Text.Trim() + "," + inputs["快递"].Text.Trim() + "," + inputs["EMS"].Text.Trim();

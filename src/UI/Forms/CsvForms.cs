@@ -85,7 +85,7 @@ namespace GalveVan.UI.Forms
                 List<string> cats = new List<string>();
                 foreach (Category c in Item.GetCategorysForItem(items[i].loc_id))
                 {
-                    cats.Add(c.Type + ":" + c.Desc);
+                    if (!string.IsNullOrEmpty(c.Desc)) cats.Add(c.Type + ":" + c.Desc);
                 }
                 values.Add(string.Join("|", cats.ToArray()));
                 sb.AppendLine(Csv.Line(values));
@@ -124,13 +124,14 @@ namespace GalveVan.UI.Forms
                     Add(row);
                     imported++;
                 }
-                catch (FormatException ex)
+                catch (Exception ex) when (ex is FormatException || ex is OverflowException)
                 {
                     bad.Add("第 " + (i + 1) + " 行：" + ex.Message);
                     Log(bad[bad.Count - 1]);
                 }
             }
             Log("导入 " + imported + " 个商品");
+            Item.DeleteActionTable();
             if (imported > 0) ImportcsvDialogResult = DialogResult.Yes;
             if (bad.Count > 0) Summary = "导入 " + imported + " 个商品，略过 " + bad.Count + " 行：" + string.Join("；", bad.ToArray());
         }
@@ -169,13 +170,14 @@ namespace GalveVan.UI.Forms
                 int type;
                 if (colon < 0 || !int.TryParse(pair.Substring(0, colon), out type)) throw new FormatException("分类写法不对：" + pair);
                 string name = pair.Substring(colon + 1);
+                if (name == "") continue;
                 object lcid = Db.Scalar("SELECT lcid FROM category WHERE type = @p0 AND name = @p1", type, name);
                 if (lcid == null && (type == 1 || type == 2) && (kind == CateLogType.TEMPLATE) == (type == 2))
                 {
                     lcid = CategoryManager.InsertCategory(0, name, string.Empty, type);
                     newCategories = true;
                 }
-                if (lcid != null && (kind == CateLogType.TEMPLATE) == (type == 2))
+                if (lcid != null && (type == 3 || (kind == CateLogType.TEMPLATE) == (type == 2)))
                 {
                     Category c = new Category();
                     c.Lcid = Convert.ToInt32(lcid);

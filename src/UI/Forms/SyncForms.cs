@@ -31,6 +31,7 @@ namespace GalveVan.UI.Forms
                     Log("未上传：" + items[i].item_name.Value + "：" + ex.Message);
                 }
             }
+            Item.DeleteActionTable();
         }
     }
 
@@ -64,6 +65,7 @@ namespace GalveVan.UI.Forms
                 Log("已删除网站上没有的商品 " + ItemSync.RemoveMissing(iids) + " 个");
             }
             Log("完成，共 " + items.Count + " 个商品");
+            Item.DeleteActionTable();
         }
     }
 
