@@ -46,6 +46,15 @@ namespace GalveVan.Tests
                 Assert.Equal(new string[] { "新标题", "女装", (3.5).ToString() + "元", "二手" },
                     new string[] { app.List.Items[0].SubItems[0].Text, app.List.Items[0].SubItems[1].Text, app.List.Items[0].SubItems[2].Text, app.List.Items[0].SubItems[4].Text });
                 Assert.False(pane.button_save_basic_info.Enabled);
+                // Kind, iid and a shop category changed behind the pane (upload, move) are kept by a later save.
+                App.Sql("UPDATE item SET catelogtype = 3, iid = '9'; UPDATE item_cat SET lcid = (SELECT lcid FROM category WHERE name = '特价')");
+                pane.title.Text = "再改";
+                pane.button_save_basic_info.PerformClick();
+                Assert.Equal("3|9|再改|特价", App.Scalar("SELECT catelogtype || '|' || iid || '|' || item_name || '|' || name FROM item JOIN item_cat USING (loc_id) JOIN category USING (lcid)"));
+                App.Sql("DELETE FROM item; DELETE FROM item_cat");
+                pane.title.Text = "已删";
+                pane.button_save_basic_info.PerformClick();
+                Assert.Equal(0L, App.Scalar("SELECT COUNT(*) FROM item_cat"));
             }
         }
 

@@ -99,13 +99,14 @@ namespace GalveVan.Tests
             using (App app = new App())
             {
                 Remote("网站上的", "instock");
-                App.Sql("INSERT INTO item (catelogtype, item_name, iid, Loc_edit) VALUES (3, '本地改过', '1001', 1), (2, '网站上没有', '999', 0), (1, '本地商品', '0', 1), (3, '未上传', '0', 1)");
+                App.Sql("INSERT INTO item (catelogtype, item_name, iid, Loc_edit) VALUES (3, '本地改过', '1001', 1), (2, '网站上没有', '999', 0), (1, '本地商品', '0', 1), (3, '未上传', '0', 1), (3, '空编号', '', 1)");
                 App.AnswerMessage(DialogResult.OK);
                 app.Click("toolStripWithTransparentLabel1", "同步店铺");
                 Assert.Equal("网站上的", App.Scalar("SELECT item_name FROM item WHERE iid = '1001'"));
                 Assert.Null(App.Scalar("SELECT loc_id FROM item WHERE item_name = '网站上没有'"));
                 Assert.NotNull(App.Scalar("SELECT loc_id FROM item WHERE item_name = '本地商品'"));
                 Assert.NotNull(App.Scalar("SELECT loc_id FROM item WHERE item_name = '未上传'"));
+                Assert.NotNull(App.Scalar("SELECT loc_id FROM item WHERE item_name = '空编号'"));
             }
         }
 

@@ -186,6 +186,12 @@ namespace GalveVan.Tests
                 StartDrag(app);
                 Drop(app, "特价");
                 Assert.Equal(1L, App.Scalar("SELECT Loc_edit FROM item WHERE loc_id = 4"));
+                App.Sql("UPDATE item SET Loc_edit = 0");
+                app.Choose("特价");
+                app.SelectRows(0);
+                StartDrag(app);
+                Drop(app, "回收站");
+                Assert.Equal("2|1|0", App.Scalar("SELECT catelogtype || '|' || Loc_edit || '|' || (SELECT COUNT(*) FROM item_cat) FROM item WHERE loc_id = 4"));
                 app.Choose("本地商品");
                 app.SelectRows(0);
                 StartDrag(app);

@@ -150,6 +150,11 @@ namespace GalveVan.Logic.Items
 
         public void Update(List<Category> cats, CateLogType type, bool edited)
         {
+            // 面板不编辑的列以数据库为准（上传、移动、删除、批量修改可能已改过）；商品已不存在时不保存
+            Item stored = Load(loc_id);
+            if (stored == null) return;
+            foreach (string c in new string[] { "catelogtype", "loc_prev_type", "item_status", "iid", "item_rootid", "xb", "item_picture" })
+                typeof(Item).GetField(c).SetValue(this, typeof(Item).GetField(c).GetValue(stored));
             if (edited)
             {
                 Loc_edit = 1;
@@ -318,6 +323,10 @@ namespace GalveVan.Logic.Items
                 else if (lcid != 0)
                 {
                     Db.Exec("DELETE FROM item_cat WHERE loc_id = @p0 AND lcid = @p1", item.loc_id, lcid);
+                    if (type == CateLogType.SC)
+                    {
+                        Db.Exec("UPDATE item SET Loc_edit = 1 WHERE loc_id = @p0 AND catelogtype IN (@p1,@p2)", item.loc_id, (int)CateLogType.FORSALE, (int)CateLogType.INSTOCK);
+                    }
                 }
                 else
                 {

@@ -161,7 +161,7 @@ namespace GalveVan.Logic.Items
             int removed = 0;
             foreach (Item item in Item.Query("WHERE catelogtype IN (@p0,@p1,@p2)", (int)CateLogType.INSTOCK, (int)CateLogType.FORSALE, (int)CateLogType.违规下架))
             {
-                if (item.iid.Value != "0" && !iids.Contains(item.iid.Value))
+                if (Common.ID.IsValidID(item.iid) && !iids.Contains(item.iid.Value))
                 {
                     Db.Exec("DELETE FROM item_cat WHERE loc_id = @p0; DELETE FROM item WHERE loc_id = @p0", item.loc_id);
                     removed++;

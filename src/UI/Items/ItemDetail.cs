@@ -35,6 +35,7 @@ namespace GalveVan.UI.Items
         private Label shelfLabel = new Label();
         private Item item = new Item();
         private bool loading, shelfShown;
+        private string loadedShop = "";
 
         public ItemDetail()
         {
@@ -136,7 +137,8 @@ namespace GalveVan.UI.Items
             Fill(itemClass, "SELECT icid AS id, name FROM item_class ORDER BY name", item.icid.Value);
             List<Category> cats = item.loc_id == 0 ? item.Item_Cats : Item.GetCategorysForItem(item.loc_id);
             Category shop = cats.Find(delegate(Category c) { return c.Type == 3; });
-            Fill(shopCat, "SELECT lcid AS id, name FROM category WHERE type = 3 ORDER BY lcid", shop == null ? "" : shop.Lcid.ToString());
+            loadedShop = shop == null ? "" : shop.Lcid.ToString();
+            Fill(shopCat, "SELECT lcid AS id, name FROM category WHERE type = 3 ORDER BY lcid", loadedShop);
             FillTemplates(template, item.scid.Value);
             title.Text = item.item_name.Value;
             price.Text = item.item_price == 0 ? "" : (item.item_price / 100m).ToString(CultureInfo.InvariantCulture);
@@ -242,9 +244,10 @@ namespace GalveVan.UI.Items
             item.loc_is_recommand = recommend.Checked ? 1 : 0;
             item.item_desc = desc.Text;
             List<Category> cats = item.loc_id == 0 ? item.Item_Cats : Item.GetCategorysForItem(item.loc_id);
-            cats.RemoveAll(delegate(Category c) { return c.Type == 3; });
             string shopId = ((Choice)shopCat.SelectedItem).Id;
-            if (shopId != "")
+            // 店铺分类只在面板中改过时替换，移动或拖放给的店铺分类保留
+            if (shopId != loadedShop) cats.RemoveAll(delegate(Category c) { return c.Type == 3; });
+            if (shopId != loadedShop && shopId != "")
             {
                 Category c = new Category();
                 c.Lcid = int.Parse(shopId);
@@ -252,6 +255,7 @@ namespace GalveVan.UI.Items
                 cats.Add(c);
             }
             item.Item_Cats = cats;
+            loadedShop = shopId;
             savebtnState = SaveButtonState.保存并上传按钮不可用;
             if (ItemUpdateHandler != null)
             {
