@@ -503,6 +503,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "catline", "new_catline" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
+                        GetSelectedItems(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.店铺分类);
                     }
                     break;
@@ -513,6 +514,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "paidby", "new_paidby" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
+                        GetSelectedItems(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.运费承担);
                     }
                     break;
@@ -536,6 +538,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "paidby", "new_paidby" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
+                        GetSelectedItems(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.运费承担);
                     }
                     break;
@@ -546,6 +549,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "loc_is_recommand_str", "new_loc_is_recommand_str" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
+                        GetSelectedItems(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.店铺推荐);
                     }
                     break;
@@ -566,6 +570,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "item_has_invoice_str", "new_has_invoice_str", "item_has_warranty_str", "new_has_warrant" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
+                        GetSelectedItems(list);
                         ShowBatchHostWindow(list, new int[] { 4, 6 }, head, prop, ItemProperty.保修);
                     }
                     break;
@@ -586,6 +591,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "quality", "new_quality" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
+                        GetSelectedItems(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.新旧程度);
                     }
                     break;
@@ -863,14 +869,12 @@ namespace GalveVan
                 try
                 {
                     Logic.Category.CategoryManager.ReName(lorbefenTree1.GetSelectedNodeTag().LCID, dlgRenameItem.NewName);
+                    lorbefenTree1.SelectedNode.Text = dlgRenameItem.NewName;
                 }
                 catch
                 {
                     log.Error("Rename SubCat fail");
                 }
-                // The node text is changed even when the rename throws, so the tree can show a
-                // name that was not stored.
-                lorbefenTree1.SelectedNode.Text = dlgRenameItem.NewName;
                 lorbefenTree1.ChangeDescForNodes();
             }
         }

@@ -462,7 +462,7 @@ namespace GalveVan
         private void lorbefenTree1_DragLeave(object sender, EventArgs e)
         {
 			// selectedNode is set only once DragOver has seen a tagged node.
-			selectedNode.BackColor = Color.Empty;
+			if (selectedNode != null) selectedNode.BackColor = Color.Empty;
 		}
 		#endregion
 
@@ -898,7 +898,7 @@ namespace GalveVan
 			}
 			else if (e.KeyCode == Keys.G && e.Alt)
 			{
-				this.MenuItem_edit_MouseEnter(null, null);
+				this.MenuItem_commodity_MouseEnter(null, null);
 			}
 			else if (e.KeyCode == Keys.M && e.Alt)
 			{

@@ -670,6 +670,7 @@ namespace GalveVan
 		{
 			CreateTemplate createTemplate = new CreateTemplate();
 			createTemplate.ShowDialog();
+			createTemplate.Dispose();
 			// Node descriptions are refreshed after the template dialog closes, whatever its
 			// outcome.
 			this.lorbefenTree1.ChangeDescForNodes(null);
@@ -756,6 +757,7 @@ namespace GalveVan
 			}
 			this.toolStripStatusLabel1.Text = " 就绪";
 			this.lorbefenTree1.ChangeDescForNodes(null);
+			import.Dispose();
 		}
 
 

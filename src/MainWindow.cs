@@ -737,6 +737,7 @@ public partial class MainWindow : Form {
       Item i = new Item();
       List<Item> itemist = i.SelectItemsByCatID(selectedNode.LCID, selectedNode.DetailType);
 
+      GetSelectedItems(itemist);
       ShowBatchHostWindow(itemist, new int[] { 4 }, headers, fields, ItemProperty.ItemInnerShop);
       this.lorbefenTree1.ChangeDescForNodes(null);
     }

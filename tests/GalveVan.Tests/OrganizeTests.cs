@@ -181,6 +181,7 @@ namespace GalveVan.Tests
                 App.Sql("INSERT INTO category (lcid, parent, name, type) VALUES (50, 0, '夏装', 1)");
                 App.Sql("INSERT INTO item (catelogtype, item_name) VALUES (1, '甲'), (1, '乙'), (1, '丙'), (2, '售')");
                 app.Tree.Init();
+                app.Call("lorbefenTree1_DragLeave", null, System.EventArgs.Empty);
                 app.Choose("出售中的商品");
                 app.SelectRows(0);
                 StartDrag(app);
