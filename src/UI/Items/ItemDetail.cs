@@ -246,13 +246,16 @@ namespace GalveVan.UI.Items
             List<Category> cats = item.loc_id == 0 ? item.Item_Cats : Item.GetCategorysForItem(item.loc_id);
             string shopId = ((Choice)shopCat.SelectedItem).Id;
             // 店铺分类只在面板中改过时替换，移动或拖放给的店铺分类保留
-            if (shopId != loadedShop) cats.RemoveAll(delegate(Category c) { return c.Type == 3; });
-            if (shopId != loadedShop && shopId != "")
+            if (shopId != loadedShop)
             {
-                Category c = new Category();
-                c.Lcid = int.Parse(shopId);
-                c.Type = 3;
-                cats.Add(c);
+                cats.RemoveAll(delegate(Category c) { return c.Type == 3; });
+                if (shopId != "")
+                {
+                    Category c = new Category();
+                    c.Lcid = int.Parse(shopId);
+                    c.Type = 3;
+                    cats.Add(c);
+                }
             }
             item.Item_Cats = cats;
             loadedShop = shopId;
