@@ -15,9 +15,9 @@ namespace GalveVan
     /// </summary>
 	public partial class MainWindow : Form
 	{
-        #region page_commodity_operations MainWindow Partial Methods
+        #region 分类树的批量编辑菜单
 
-        private void toolStripMenuItem12_1Click(object sender, EventArgs e)
+        private void lorbefenTree1_batch_new_desc_Click(object sender, EventArgs e)
         {
             //
             // 全新详情描述
@@ -32,7 +32,7 @@ namespace GalveVan
             ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.全新详情描述);
         }
 
-        private void toolStripMenuItem6_1Click(object sender, EventArgs e)
+        private void lorbefenTree1_batch_ExpiryDate_replacement_Click(object sender, EventArgs e)
         {
             //
             // 改有效期
@@ -48,7 +48,7 @@ namespace GalveVan
             ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.有效时间);
         }
 
-        private void toolStripMenuItem7_1Click(object sender, EventArgs e)
+        private void lorbefenTree1_batch_recommandation_Click(object sender, EventArgs e)
         {
             //
             // 改店铺推荐
@@ -62,7 +62,7 @@ namespace GalveVan
             ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.店铺推荐);
         }
 
-        private void toolStripMenuItem8_1Click(object sender, EventArgs e)
+        private void lorbefenTree1_batch_count_Click(object sender, EventArgs e)
         {
             //
             // 改数量 和 购买限制
@@ -77,7 +77,7 @@ namespace GalveVan
             ShowBatchHostWindow(list, new int[] { 4, 6 }, head, prop, ItemProperty.商品数量);
         }
 
-        private void toolStripMenuItem9_1Click(object sender, EventArgs e)
+        private void lorbefenTree1_batch_invoice_and_warranty_Click(object sender, EventArgs e)
         {
             //
             // 改发票 和 保修
@@ -91,7 +91,7 @@ namespace GalveVan
             ShowBatchHostWindow(list, new int[] { 4, 6 }, head, prop, ItemProperty.保修);
         }
 
-        private void toolStripMenuItem10_1Click(object sender, EventArgs e)
+        private void lorbefenTree1_batch_address_Click(object sender, EventArgs e)
         {
             //
             // 改商品所在地
@@ -104,7 +104,7 @@ namespace GalveVan
             ShowBatchHostWindow(list, new int[] { 4, 6 }, head, prop, ItemProperty.商品所在地);
         }
 
-        private void toolStripMenuItem11_1Click(object sender, EventArgs e)
+        private void lorbefenTree1_batch_quality_Click(object sender, EventArgs e)
         {
             //
             // 改新旧程度
@@ -118,7 +118,7 @@ namespace GalveVan
             ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.新旧程度);
         }
 
-        private void toolStripMenuItem13_1Click(object sender, EventArgs e)
+        private void lorbefenTree1_batch_category_Click(object sender, EventArgs e)
         {
             //
             // 改商品类目

@@ -660,22 +660,20 @@ public partial class MainWindow : Form {
         tbKeyWord.GotFocus += new EventHandler(tbKeyWord_GotFocus);
 
         FillLorbefenTree();
-        // These lines wire the tree's context-menu items to the handlers in this file. Some
-        // numbers deliberately do not match: item 6 goes to 12_1, item 66 to 6_1, and item 12 to
-        // 13_1.
-        this.lorbefenTree1.toolStripMenuItem1.Click += new EventHandler(this.toolStripMenuItem1_1Click);
-        this.lorbefenTree1.toolStripMenuItem2.Click += new EventHandler(this.toolStripMenuItem2_1Click);
-        this.lorbefenTree1.toolStripMenuItem3.Click += new EventHandler(this.toolStripMenuItem3_1Click);
-        this.lorbefenTree1.toolStripMenuItem4.Click += new EventHandler(this.toolStripMenuItem4_1Click);
-        this.lorbefenTree1.toolStripMenuItem5.Click += new EventHandler(this.toolStripMenuItem5_1Click);
-        this.lorbefenTree1.toolStripMenuItem6.Click += new EventHandler(this.toolStripMenuItem12_1Click);
-        this.lorbefenTree1.toolStripMenuItem66.Click += new EventHandler(this.toolStripMenuItem6_1Click);
-        this.lorbefenTree1.toolStripMenuItem7.Click += new EventHandler(this.toolStripMenuItem7_1Click);
-        this.lorbefenTree1.toolStripMenuItem8.Click += new EventHandler(this.toolStripMenuItem8_1Click);
-        this.lorbefenTree1.toolStripMenuItem9.Click += new EventHandler(this.toolStripMenuItem9_1Click);
-        this.lorbefenTree1.toolStripMenuItem10.Click += new EventHandler(this.toolStripMenuItem10_1Click);
-        this.lorbefenTree1.toolStripMenuItem11.Click += new EventHandler(this.toolStripMenuItem11_1Click);
-        this.lorbefenTree1.toolStripMenuItem12.Click += new EventHandler(this.toolStripMenuItem13_1Click);
+        // These lines wire the tree's batch-edit entries to the handlers in this file.
+        this.lorbefenTree1.MenuItem_batch_price.Click += new EventHandler(this.lorbefenTree1_batch_price_Click);
+        this.lorbefenTree1.MenuItem_batch_picture.Click += new EventHandler(this.lorbefenTree1_batch_picture_Click);
+        this.lorbefenTree1.MenuItem_batch_innershop_category.Click += new EventHandler(this.lorbefenTree1_batch_innershop_category_Click);
+        this.lorbefenTree1.MenuItem_batch_shiper.Click += new EventHandler(this.lorbefenTree1_batch_shiper_Click);
+        this.lorbefenTree1.MenuItem_batch_HTML_replacement.Click += new EventHandler(this.lorbefenTree1_batch_HTML_replacement_Click);
+        this.lorbefenTree1.MenuItem_batch_new_desc.Click += new EventHandler(this.lorbefenTree1_batch_new_desc_Click);
+        this.lorbefenTree1.MenuItem_batch_ExpiryDate_replacement.Click += new EventHandler(this.lorbefenTree1_batch_ExpiryDate_replacement_Click);
+        this.lorbefenTree1.MenuItem_batch_recommandation.Click += new EventHandler(this.lorbefenTree1_batch_recommandation_Click);
+        this.lorbefenTree1.MenuItem_batch_count.Click += new EventHandler(this.lorbefenTree1_batch_count_Click);
+        this.lorbefenTree1.MenuItem_batch_invoice_and_warranty.Click += new EventHandler(this.lorbefenTree1_batch_invoice_and_warranty_Click);
+        this.lorbefenTree1.MenuItem_batch_address.Click += new EventHandler(this.lorbefenTree1_batch_address_Click);
+        this.lorbefenTree1.MenuItem_batch_quality.Click += new EventHandler(this.lorbefenTree1_batch_quality_Click);
+        this.lorbefenTree1.MenuItem_batch_category.Click += new EventHandler(this.lorbefenTree1_batch_category_Click);
 
         this.lorbefenTree1.CategoryChosen +=
           new CategoryChosenHandler(lorbefenTree1_CategoryChosen);
@@ -707,7 +705,7 @@ public partial class MainWindow : Form {
     }
     
     #region Item list management menu item events
-    private void toolStripMenuItem1_1Click(object sender, EventArgs e) { // items in the price column are editable
+    private void lorbefenTree1_batch_price_Click(object sender, EventArgs e) { // items in the price column are editable
       string[] headers = new string[] { "商品名", "类目", "修改前价格", "修改后价格" };
       string[] fields = new string[] { "item_name", "icid", "item_price", "new_price" };
 
@@ -719,7 +717,7 @@ public partial class MainWindow : Form {
       ShowBatchHostWindow(itemist, new int[] { 3 }, headers, fields, ItemProperty.ItemName);
     }
 
-    private void toolStripMenuItem2_1Click(object sender, EventArgs e) {  // items in the picture column are editable
+    private void lorbefenTree1_batch_picture_Click(object sender, EventArgs e) {  // items in the picture column are editable
       string[] headers = new string[] { "商品名", "类目","价格" };
       string[] fields = new string[] { "item_name", "icid" ,"item_price"};
       NodeTag selectedNode = lorbefenTree1.GetSelectedNodeTag();
@@ -729,7 +727,7 @@ public partial class MainWindow : Form {
       ShowBatchHostWindow(itemist, new int[] { 3 }, headers, fields, ItemProperty.ItemPictureName);
     }
 
-    private void toolStripMenuItem3_1Click(object sender, EventArgs e) { //items in the innerCat column are editable
+    private void lorbefenTree1_batch_innershop_category_Click(object sender, EventArgs e) { //items in the innerCat column are editable
       string[] headers = new string[] { "商品名", "类目", "价格", "修改前", "修改后" };
       string[] fields = new string[] { "item_name", "icid","item_price", "catline","new_catline" };
 
@@ -742,7 +740,7 @@ public partial class MainWindow : Form {
       this.lorbefenTree1.ChangeDescForNodes(null);
     }
 
-    private void toolStripMenuItem4_1Click(object sender, EventArgs e) { //items in the delivery column are editable
+    private void lorbefenTree1_batch_shiper_Click(object sender, EventArgs e) { //items in the delivery column are editable
       string[] headers = new string[] { "商品名", "类目", "运费承担", "修改前", "修改后" };
       string[] fields = new string[] { "item_name", "icid", "item_price", "paidby", "new_paidby" };
 
@@ -755,7 +753,7 @@ public partial class MainWindow : Form {
       ShowBatchHostWindow(itemist, new int[] { 4 }, headers, fields, ItemProperty.Paidby);
     }
 
-    private void toolStripMenuItem5_1Click(object sender, EventArgs e) {  //items in the detail column are editable.
+    private void lorbefenTree1_batch_HTML_replacement_Click(object sender, EventArgs e) {  //items in the detail column are editable.
       string[] headers = new string[] { "商品名", "类目", "价格", "修改前HTML", "修改后HTML" };
       string[] fields = new string[] { "item_name", "icid", "item_price", "item_desc", "new_item_desc" };
 

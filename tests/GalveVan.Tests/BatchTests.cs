@@ -119,7 +119,7 @@ namespace GalveVan.Tests
             using (App app = Start())
             {
                 AnswerBatch("商品类目=女装", true);
-                app.Tree.toolStripMenuItem12.PerformClick();
+                app.Tree.MenuItem_batch_category.PerformClick();
                 Assert.Equal(2L, Db.Scalar("SELECT COUNT(*) FROM item WHERE icid = '101'"));
             }
         }

@@ -26,19 +26,19 @@ namespace GalveVan.UI.Controls
         }
         public event ToolStripItemClickedEventHandler TreeNodeContextMenuClicked;
 
-        public ToolStripMenuItem toolStripMenuItem1 = new ToolStripMenuItem("价格");
-        public ToolStripMenuItem toolStripMenuItem2 = new ToolStripMenuItem("商品图片");
-        public ToolStripMenuItem toolStripMenuItem3 = new ToolStripMenuItem("店铺内分类");
-        public ToolStripMenuItem toolStripMenuItem4 = new ToolStripMenuItem("运费承担");
-        public ToolStripMenuItem toolStripMenuItem5 = new ToolStripMenuItem("详情描述");
-        public ToolStripMenuItem toolStripMenuItem6 = new ToolStripMenuItem("全新详情描述");
-        public ToolStripMenuItem toolStripMenuItem66 = new ToolStripMenuItem("有效期");
-        public ToolStripMenuItem toolStripMenuItem7 = new ToolStripMenuItem("店铺推荐");
-        public ToolStripMenuItem toolStripMenuItem8 = new ToolStripMenuItem("商品数量");
-        public ToolStripMenuItem toolStripMenuItem9 = new ToolStripMenuItem("发票与保修");
-        public ToolStripMenuItem toolStripMenuItem10 = new ToolStripMenuItem("商品所在地");
-        public ToolStripMenuItem toolStripMenuItem11 = new ToolStripMenuItem("新旧程度");
-        public ToolStripMenuItem toolStripMenuItem12 = new ToolStripMenuItem("商品类目");
+        public ToolStripMenuItem MenuItem_batch_price = new ToolStripMenuItem("价格");
+        public ToolStripMenuItem MenuItem_batch_picture = new ToolStripMenuItem("商品图片");
+        public ToolStripMenuItem MenuItem_batch_innershop_category = new ToolStripMenuItem("店铺内分类");
+        public ToolStripMenuItem MenuItem_batch_shiper = new ToolStripMenuItem("运费承担");
+        public ToolStripMenuItem MenuItem_batch_HTML_replacement = new ToolStripMenuItem("详情描述");
+        public ToolStripMenuItem MenuItem_batch_new_desc = new ToolStripMenuItem("全新详情描述");
+        public ToolStripMenuItem MenuItem_batch_ExpiryDate_replacement = new ToolStripMenuItem("有效期");
+        public ToolStripMenuItem MenuItem_batch_recommandation = new ToolStripMenuItem("店铺推荐");
+        public ToolStripMenuItem MenuItem_batch_count = new ToolStripMenuItem("商品数量");
+        public ToolStripMenuItem MenuItem_batch_invoice_and_warranty = new ToolStripMenuItem("发票与保修");
+        public ToolStripMenuItem MenuItem_batch_address = new ToolStripMenuItem("商品所在地");
+        public ToolStripMenuItem MenuItem_batch_quality = new ToolStripMenuItem("新旧程度");
+        public ToolStripMenuItem MenuItem_batch_category = new ToolStripMenuItem("商品类目");
 
         private ContextMenuStrip menu = new ContextMenuStrip();
         private bool building;
@@ -52,9 +52,10 @@ namespace GalveVan.UI.Controls
                 menu.Items.Add(text);
             }
             ToolStripMenuItem batch = new ToolStripMenuItem("批量编辑");
-            batch.DropDownItems.AddRange(new ToolStripItem[] { toolStripMenuItem1, toolStripMenuItem2, toolStripMenuItem3,
-                toolStripMenuItem4, toolStripMenuItem5, toolStripMenuItem6, toolStripMenuItem66, toolStripMenuItem7,
-                toolStripMenuItem8, toolStripMenuItem9, toolStripMenuItem10, toolStripMenuItem11, toolStripMenuItem12 });
+            batch.DropDownItems.AddRange(new ToolStripItem[] { MenuItem_batch_price, MenuItem_batch_picture,
+                MenuItem_batch_innershop_category, MenuItem_batch_shiper, MenuItem_batch_HTML_replacement, MenuItem_batch_new_desc,
+                MenuItem_batch_ExpiryDate_replacement, MenuItem_batch_recommandation, MenuItem_batch_count,
+                MenuItem_batch_invoice_and_warranty, MenuItem_batch_address, MenuItem_batch_quality, MenuItem_batch_category });
             menu.Items.Add(batch);
             menu.ItemClicked += delegate(object sender, ToolStripItemClickedEventArgs e)
             {
