@@ -42,9 +42,8 @@ namespace GalveVan
             String[] prop = new string[] { "item_name", "icid", "item_price", "item_period_string", "new_item_period" };
             Item item2 = new Item();
             List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-            // The selected items are gathered from the full list of the category, and the result
-            // is not used afterwards.
-            GetSelectedItems(list);
+            // The grid shows item_period_string, so it is filled on the category's items first.
+            FillDisplayFields(list);
             ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.有效时间);
         }
 
@@ -58,7 +57,7 @@ namespace GalveVan
             GalveVan.Logic.Category.NodeTag tag = lorbefenTree1.GetSelectedNodeTag();
             Item item2 = new Item();
             List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-            GetSelectedItems(list);
+            FillDisplayFields(list);
             ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.店铺推荐);
         }
 
@@ -87,7 +86,7 @@ namespace GalveVan
             GalveVan.Logic.Category.NodeTag tag = lorbefenTree1.GetSelectedNodeTag();
             Item item2 = new Item();
             List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-            GetSelectedItems(list);
+            FillDisplayFields(list);
             ShowBatchHostWindow(list, new int[] { 4, 6 }, head, prop, ItemProperty.保修);
         }
 
@@ -114,7 +113,7 @@ namespace GalveVan
             GalveVan.Logic.Category.NodeTag tag = lorbefenTree1.GetSelectedNodeTag();
             Item item2 = new Item();
             List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-            GetSelectedItems(list);
+            FillDisplayFields(list);
             ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.新旧程度);
         }
 
@@ -503,7 +502,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "catline", "new_catline" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-                        GetSelectedItems(list);
+                        FillDisplayFields(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.店铺分类);
                     }
                     break;
@@ -514,7 +513,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "paidby", "new_paidby" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-                        GetSelectedItems(list);
+                        FillDisplayFields(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.运费承担);
                     }
                     break;
@@ -538,7 +537,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "paidby", "new_paidby" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-                        GetSelectedItems(list);
+                        FillDisplayFields(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.运费承担);
                     }
                     break;
@@ -549,7 +548,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "loc_is_recommand_str", "new_loc_is_recommand_str" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-                        GetSelectedItems(list);
+                        FillDisplayFields(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.店铺推荐);
                     }
                     break;
@@ -570,7 +569,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "item_has_invoice_str", "new_has_invoice_str", "item_has_warranty_str", "new_has_warrant" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-                        GetSelectedItems(list);
+                        FillDisplayFields(list);
                         ShowBatchHostWindow(list, new int[] { 4, 6 }, head, prop, ItemProperty.保修);
                     }
                     break;
@@ -591,7 +590,7 @@ namespace GalveVan
                         String[] prop = new string[] { "item_name", "icid", "item_price", "quality", "new_quality" };
                         Item item2 = new Item();
                         List<Item> list = item2.SelectItemsByCatID(tag.LCID, tag.DetailType);
-                        GetSelectedItems(list);
+                        FillDisplayFields(list);
                         ShowBatchHostWindow(list, new int[] { 4 }, head, prop, ItemProperty.新旧程度);
                     }
                     break;

@@ -333,10 +333,10 @@ public partial class MainWindow : Form {
 	  }
 
     /// <summary>
-    /// This overload fills the same display fields in place for a list that was not taken from the
-    /// ListView selection.
+    /// Fills the same display fields in place for a list that was not taken from the ListView
+    /// selection.
     /// </summary>
-    private void GetSelectedItems(List<Item> itemist) {
+    private void FillDisplayFields(List<Item> itemist) {
 		  foreach (Item thisitem in itemist) {
 	      thisitem.quality = thisitem.item_quality == 0 ? "全新" : "二手";
 	      thisitem.paidby = thisitem.vt_item_shipping_cost.Value == "" ? "卖家" : "买家";
@@ -735,7 +735,7 @@ public partial class MainWindow : Form {
       Item i = new Item();
       List<Item> itemist = i.SelectItemsByCatID(selectedNode.LCID, selectedNode.DetailType);
 
-      GetSelectedItems(itemist);
+      FillDisplayFields(itemist);
       ShowBatchHostWindow(itemist, new int[] { 4 }, headers, fields, ItemProperty.ItemInnerShop);
       this.lorbefenTree1.ChangeDescForNodes(null);
     }
@@ -749,7 +749,7 @@ public partial class MainWindow : Form {
       List<Item> itemist = i.SelectItemsByCatID(selectedNode.LCID, selectedNode.DetailType);
       // The paidby grid shows derived fields, so they are filled on the freshly loaded items
       // first.
-      GetSelectedItems(itemist);
+      FillDisplayFields(itemist);
       ShowBatchHostWindow(itemist, new int[] { 4 }, headers, fields, ItemProperty.Paidby);
     }
 
