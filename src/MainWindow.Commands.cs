@@ -224,7 +224,7 @@ namespace GalveVan
 			this.itemDetail1.thisItemIsSaved = UI.Items.SaveButtonState.dataMaybeChanged;
 		}
 
-		private void pictureBox1_Click(object sender, EventArgs e)
+		private void pictureBoxSearch_Click(object sender, EventArgs e)
 		{
 			// A blank or whitespace-only keyword is rejected before searching.
 			if (this.tbKeyWord.Text.Trim().Length == 0)
@@ -246,7 +246,7 @@ namespace GalveVan
 			CommodifyListTriggeredBySearch = true;
 		}
 
-		private void toolStripButton9_Click(object sender, EventArgs e)
+		private void 查看ToolStripButton_Click(object sender, EventArgs e)
 		{
 			// Only the first selected item is shown in the detail panel.
 			if (lorbefenItemList1.SelectedIndices.Count > 0)
@@ -513,22 +513,22 @@ namespace GalveVan
             this.MenuItem_commodity_restore.Enabled = false;
         }
 
-		private void toolStripMenuItem5_Click(object sender, EventArgs e)
+		private void 模板建商品ToolStripMenuItem1_Click(object sender, EventArgs e)
 		{
 			CreateItemFromTemplate();
 		}
 
-		private void toolStripMenuItem6_Click(object sender, EventArgs e)
+		private void 编辑ToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			MenuItem_commodity_edit_Click(sender, e);
 		}
 
-		private void toolStripMenuItem7_Click(object sender, EventArgs e)
+		private void 删除商品ToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			MenuItem_commodity_delete_Click(sender, e);
 		}
 
-		private void toolStripMenuItem8_Click(object sender, EventArgs e)
+		private void 搜索商品ToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			MenuItem_commodity_search_Click(sender, e);
 		}
@@ -559,7 +559,7 @@ namespace GalveVan
 		}
 
 		// 商品新建按钮
-		private void toolStripButton6_Click(object sender, EventArgs e)
+		private void 新建商品ToolStripButton_Click(object sender, EventArgs e)
 		{
 			DoNewItem(string.Empty, null, true);
 		}
@@ -568,7 +568,7 @@ namespace GalveVan
 		{
 		}
 
-        private void toolStripButton2_Click(object sender, EventArgs e)
+        private void 上传ToolStripButton_Click(object sender, EventArgs e)
         {
 			netctrl = new UI.Forms.UploadForm();
 
@@ -608,7 +608,7 @@ namespace GalveVan
 			this.lorbefenTree1.ChangeDescForNodes(null);
         }
 
-        private void toolStripButton4_Click(object sender, EventArgs e)
+        private void 同步店铺ToolStripButton_Click(object sender, EventArgs e)
         {
 			// The confirmation warns that syncing overwrites local items with the website's data.
 			// Nothing happens on Cancel.
@@ -640,7 +640,7 @@ namespace GalveVan
 			}
         }
 
-        private void toolStripButton3_Click(object sender, EventArgs e)
+        private void 下载ToolStripButton_Click(object sender, EventArgs e)
         {
 			toolStripStatusLabel1.Text = " 商品下载";
 			UI.Forms.DownloadForm ctrl = new UI.Forms.DownloadForm();
@@ -828,7 +828,7 @@ namespace GalveVan
 		}
 		#endregion
 
-		private void toolStripButton1_Click_1(object sender, EventArgs e)
+		private void 类目同步ToolStripButton_Click(object sender, EventArgs e)
 		{
 			toolStripStatusLabel1.Text = " 同步类目";
 			ClassesSyncProgress ctrl = new ClassesSyncProgress();

@@ -16,7 +16,7 @@ namespace GalveVan
         private Timer timer1;
         private Panel panelSearch;
         private TextBox tbKeyWord;
-        private PictureBox pictureBox1, pictureBox2;
+        private PictureBox pictureBoxSearch, pictureBoxAdvancedSearch;
         private LinkLabel lbAdvancedSearch;
         private SplitContainer splitContainer1, splitContainer_UpDown;
         private LorbefenTree lorbefenTree1;
@@ -24,16 +24,16 @@ namespace GalveVan
         private ItemDetail itemDetail1;
         private ContextMenuStrip contextMenuStrip1;
         private ToolStripMenuItem MenuItem_commodity, MenuItem_commodity_search, MenuItem_commodity_edit, MenuItem_commodity_delete,
-            toolStripMenuItem10, MenuItem_commodity_move, MenuItem_commodity_copy, MenuItem_commodity_up_shelf,
+            MenuItem_commodity_delete_category, MenuItem_commodity_move, MenuItem_commodity_copy, MenuItem_commodity_up_shelf,
             MenuItem_commodity_down_shelf, MenuItem_commodity_restore, MenuItem_commodity_upload, MenuItem_commodity_download,
             MenuItem_commodity_sync;
         private ToolStripMenuItem MenuItem_edit, MenuItem_edit_undo, MenuItem_edit_redo, MenuItem_edit_cut, MenuItem_edit_copy,
             MenuItem_edit_paste, MenuItem_edit_select_all, MenuItem_edit_inverse_select;
         private ToolStripMenuItem MenuItem_batch, 批量消保toolStripMenuItem, 批量消保toolStripMenuItem1;
         private ToolStripMenuItem MenuItem_template, 导入模板ToolStripMenuItem, 模板建商品ToolStripMenuItem;
-        private ToolStripMenuItem toolStripMenuItem5, toolStripMenuItem7, toolStripMenuItem9, 移动商品ToolStripMenuItem,
+        private ToolStripMenuItem 模板建商品ToolStripMenuItem1, 删除商品ToolStripMenuItem, 删除商品分类ToolStripMenuItem, 移动商品ToolStripMenuItem,
             复制商品ToolStripMenuItem, 批量编辑ToolStripMenuItem;
-        private ToolStripDropDownButton toolStripDropDownButton1, toolStripDropDownImport;
+        private ToolStripDropDownButton toolStripDropDownBatch, toolStripDropDownImport;
 
         private static ToolStripMenuItem M(string text, EventHandler click)
         {
@@ -76,7 +76,7 @@ namespace GalveVan
                 MenuItem_commodity_search = M("搜索商品", MenuItem_commodity_search_Click),
                 MenuItem_commodity_edit = M("编辑", MenuItem_commodity_edit_Click),
                 MenuItem_commodity_delete = M("删除商品", MenuItem_commodity_delete_Click),
-                toolStripMenuItem10 = M("删除商品分类", toolStripMenuItem10_Click),
+                MenuItem_commodity_delete_category = M("删除商品分类", MenuItem_commodity_delete_category_Click),
                 MenuItem_commodity_move = M("移动商品", MenuItem_commodity_move_Click),
                 MenuItem_commodity_copy = M("复制商品", MenuItem_commodity_copy_Click),
                 MenuItem_commodity_up_shelf = M("商品上架", MenuItem_commodity_up_shelf_Click),
@@ -126,25 +126,25 @@ namespace GalveVan
             menuStrip1.Items.AddRange(new ToolStripItem[] { MenuItem_commodity, MenuItem_edit, MenuItem_batch, MenuItem_template, data, help });
 
             toolStripWithTransparentLabel1 = new ToolStripWithTransparentLabel();
-            toolStripDropDownButton1 = new ToolStripDropDownButton("批量编辑");
+            toolStripDropDownBatch = new ToolStripDropDownButton("批量编辑");
             批量消保toolStripMenuItem = M("消费者保障", 批量消保toolStripMenuItem_Click);
             批量消保toolStripMenuItem.Name = "批量消保toolStripMenuItem";
-            toolStripDropDownButton1.DropDownItems.AddRange(new ToolStripItem[] {
+            toolStripDropDownBatch.DropDownItems.AddRange(new ToolStripItem[] {
                 M("价格", 价格ToolStripMenuItem_Click_1), M("图片", 商品图片ToolStripMenuItem_Click),
                 M("店铺内分类", 店铺内分类ToolStripMenuItem1_Click), M("商品类目", 商品类目ToolStripMenuItem1_Click),
                 批量消保toolStripMenuItem, M("运费承担", 运费承担ToolStripMenuItem1_Click), M("出售方式", 出售方式ToolStripMenuItem1_Click),
                 M("数量", 商品数量ToolStripMenuItem1_Click), M("发票与保修", 发票与保修ToolStripMenuItem1_Click),
                 M("所在地", 商品所在地ToolStripMenuItem1_Click), M("新旧程度", 新旧程度ToolStripMenuItem1_Click),
                 M("店铺推荐", 店铺推荐ToolStripMenuItem1_Click), M("HTML替换", hTML替换ToolStripMenuItem1_Click),
-                M("有效期", toolStripMenuItem11_Click), M("全新详情描述", toolStripMenuItem13_Click) });
-            toolStripDropDownButton1.MouseEnter += toolStripDropDownButton1_MouseEnter;
+                M("有效期", 有效期ToolStripMenuItem1_Click), M("全新详情描述", 全新详情描述ToolStripMenuItem1_Click) });
+            toolStripDropDownBatch.MouseEnter += toolStripDropDownBatch_MouseEnter;
             toolStripDropDownImport = new ToolStripDropDownButton("导入");
             toolStripDropDownImport.DropDownItems.AddRange(new ToolStripItem[] {
-                M("导入备份商品", 导入有啊商品ToolStripMenuItem_Click), M("导入淘宝商品", toolStripMenuItem12_Click_1) });
+                M("导入备份商品", 导入有啊商品ToolStripMenuItem_Click), M("导入淘宝商品", 导入淘宝商品ToolStripMenuItem1_Click) });
             toolStripWithTransparentLabel1.Items.AddRange(new ToolStripItem[] {
-                B("类目同步", toolStripButton1_Click_1), B("上传", toolStripButton2_Click), B("下载", toolStripButton3_Click),
-                B("同步店铺", toolStripButton4_Click), B("新建商品", toolStripButton6_Click), B("查看", toolStripButton9_Click),
-                toolStripDropDownButton1, toolStripDropDownImport });
+                B("类目同步", 类目同步ToolStripButton_Click), B("上传", 上传ToolStripButton_Click), B("下载", 下载ToolStripButton_Click),
+                B("同步店铺", 同步店铺ToolStripButton_Click), B("新建商品", 新建商品ToolStripButton_Click), B("查看", 查看ToolStripButton_Click),
+                toolStripDropDownBatch, toolStripDropDownImport });
 
             panelSearch = new Panel();
             panelSearch.Dock = DockStyle.Top;
@@ -153,13 +153,13 @@ namespace GalveVan
             tbKeyWord.SetBounds(6, 4, 220, 22);
             tbKeyWord.TextChanged += tbKeyWord_TextChanged;
             tbKeyWord.Click += tbKeyWord_Click;
-            pictureBox1 = SearchIcon("搜索", 232, pictureBox1_Click);
-            pictureBox2 = SearchIcon("高级", 284, pictureBox2_Click);
+            pictureBoxSearch = SearchIcon("搜索", 232, pictureBoxSearch_Click);
+            pictureBoxAdvancedSearch = SearchIcon("高级", 284, pictureBoxAdvancedSearch_Click);
             lbAdvancedSearch = new LinkLabel();
             lbAdvancedSearch.Text = "高级搜索";
             lbAdvancedSearch.SetBounds(338, 8, 80, 20);
             lbAdvancedSearch.LinkClicked += lbAdvancedSearch_LinkClicked;
-            panelSearch.Controls.AddRange(new Control[] { tbKeyWord, pictureBox1, pictureBox2, lbAdvancedSearch });
+            panelSearch.Controls.AddRange(new Control[] { tbKeyWord, pictureBoxSearch, pictureBoxAdvancedSearch, lbAdvancedSearch });
 
             contextMenuStrip1 = new ContextMenuStrip(components);
             批量编辑ToolStripMenuItem = M("批量编辑", null);
@@ -171,16 +171,16 @@ namespace GalveVan
                 M("数量", 商品数量ToolStripMenuItem_Click), M("发票与保修", 发票与保修ToolStripMenuItem_Click),
                 M("所在地", 商品所在地ToolStripMenuItem_Click), M("新旧程度", 新旧程度ToolStripMenuItem_Click),
                 M("店铺推荐", 店铺推荐ToolStripMenuItem_Click), M("HTML替换", hTML替换ToolStripMenuItem_Click),
-                M("有效期", 有效期toolStripMenuItem12_Click), M("全新详情描述", toolStripMenuItem12_Click) });
+                M("有效期", 有效期ToolStripMenuItem_Click), M("全新详情描述", 全新详情描述ToolStripMenuItem2_Click) });
             contextMenuStrip1.Items.AddRange(new ToolStripItem[] {
-                M("搜索商品", toolStripMenuItem8_Click), M("编辑", toolStripMenuItem6_Click),
-                toolStripMenuItem7 = M("删除商品", toolStripMenuItem7_Click),
-                toolStripMenuItem9 = M("删除商品分类", toolStripMenuItem9_Click),
+                M("搜索商品", 搜索商品ToolStripMenuItem_Click), M("编辑", 编辑ToolStripMenuItem_Click),
+                删除商品ToolStripMenuItem = M("删除商品", 删除商品ToolStripMenuItem_Click),
+                删除商品分类ToolStripMenuItem = M("删除商品分类", 删除商品分类ToolStripMenuItem_Click),
                 移动商品ToolStripMenuItem = M("移动商品", 移动商品ToolStripMenuItem_Click),
                 复制商品ToolStripMenuItem = M("复制商品", 复制商品ToolStripMenuItem_Click),
                 M("商品上架", 商品上架ToolStripMenuItem_Click), M("商品下架", 商品下架ToolStripMenuItem_Click),
                 M("还原", 还原ToolStripMenuItem_Click),
-                toolStripMenuItem5 = M("模板建商品", toolStripMenuItem5_Click),
+                模板建商品ToolStripMenuItem1 = M("模板建商品", 模板建商品ToolStripMenuItem1_Click),
                 M("上传商品", MenuItem_commodity_upload_Click), M("下载商品", MenuItem_commodity_download_Click),
                 M("线上商品同步", MenuItem_commodity_sync_Click), 批量编辑ToolStripMenuItem });
             contextMenuStrip1.Opening += contextMenuStrip1_Opening;

@@ -126,7 +126,7 @@ namespace GalveVan
 
         private void MenuItem_commodity_delete_Click(object sender, EventArgs e)
         {
-            toolStripMenuItem10_Click(sender, e);
+            MenuItem_commodity_delete_category_Click(sender, e);
         }
 
         /// <summary>

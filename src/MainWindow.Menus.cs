@@ -67,7 +67,7 @@ namespace GalveVan
         #region MenuOp:工具栏相关菜单
 
         #region MenuOp：删除
-        private void toolStripMenuItem10_Click(object sender, EventArgs e)
+        private void MenuItem_commodity_delete_category_Click(object sender, EventArgs e)
         {
             // Delete first, then reload the cached category so the list no longer shows the
             // removed items, then refresh the tree node descriptions.
@@ -86,7 +86,7 @@ namespace GalveVan
 
         #region MenuOp:上架
 
-        private void toolStripMenuItem9_Click(object sender, EventArgs e)
+        private void 删除商品分类ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             DeleteItems();
             lorbefenTree1_CategoryChosen(_cachedCategory, false);
@@ -97,7 +97,7 @@ namespace GalveVan
 
         #region MenuOp:商品管理
 
-        private void pictureBox2_Click(object sender, EventArgs e)
+        private void pictureBoxAdvancedSearch_Click(object sender, EventArgs e)
         {
             MenuItem_commodity_search_Click(null, null);
         }
@@ -188,7 +188,7 @@ namespace GalveVan
             MenuItem_batch_xb_Click(sender, e);
         }
 
-        private void toolStripMenuItem11_Click(object sender, EventArgs e)
+        private void 有效期ToolStripMenuItem1_Click(object sender, EventArgs e)
         {
             MenuItem_batch_ExpiryDate_replacement_Click(sender, e);
         }
@@ -203,8 +203,8 @@ namespace GalveVan
             // Reset the labels and visibility before any branch runs. The flag lists match items
             // by their Text, and the template branch renames these items, so without this reset
             // "移动商品"/"复制商品" would no longer match after a template category had been shown.
-            toolStripMenuItem5.Visible = false;
-            toolStripMenuItem7.Text = "删除商品";
+            模板建商品ToolStripMenuItem1.Visible = false;
+            删除商品ToolStripMenuItem.Text = "删除商品";
             移动商品ToolStripMenuItem.Text = "移动商品";
             复制商品ToolStripMenuItem.Text = "复制商品";
             //没有节点选择
@@ -256,7 +256,7 @@ namespace GalveVan
                 }
                 if (i == items.Count)
                 {
-                    toolStripMenuItem7.Enabled = true;
+                    删除商品ToolStripMenuItem.Enabled = true;
                 }
                 return;
             }
@@ -363,9 +363,9 @@ namespace GalveVan
             }
 			if (tag.DetailType == CateLogType.MODELCATEGORY)
 			{
-                // toolStripMenuItem5 is visible only for template categories. Every other branch
+                // 模板建商品ToolStripMenuItem1 is visible only for template categories. Every other branch
                 // leaves it hidden from the reset at the top.
-                toolStripMenuItem5.Visible = true ;
+                模板建商品ToolStripMenuItem1.Visible = true ;
                 string[] flags = { "删除商品分类", "商品上架", "商品下架", "还原"};
                 foreach (ToolStripItem item in contextMenuStrip1.Items)
                 {
@@ -377,7 +377,7 @@ namespace GalveVan
                         // item wording for other categories.
                         移动商品ToolStripMenuItem.Text = "移动模板";
                         复制商品ToolStripMenuItem.Text = "复制模板";
-                        toolStripMenuItem7.Text = "删除模板";
+                        删除商品ToolStripMenuItem.Text = "删除模板";
                         if (item.Text == flag)
                         {
                             item.Enabled = false;
@@ -481,7 +481,7 @@ namespace GalveVan
 
         #endregion
 
-        private void 有效期toolStripMenuItem12_Click(object sender, EventArgs e)
+        private void 有效期ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             MenuItem_batch_ExpiryDate_replacement_Click(null, null);
         }
@@ -502,7 +502,7 @@ namespace GalveVan
                 MenuItem_commodity_copy.Enabled = false;
                 MenuItem_commodity_up_shelf.Enabled = false;
                 MenuItem_commodity_down_shelf.Enabled = false;
-                toolStripMenuItem10.Enabled = false;
+                MenuItem_commodity_delete_category.Enabled = false;
                 return;
             }
 
@@ -631,25 +631,25 @@ namespace GalveVan
 
         #endregion
 
-        private void toolStripDropDownButton1_MouseEnter(object sender, EventArgs e)
+        private void toolStripDropDownBatch_MouseEnter(object sender, EventArgs e)
         {
             if (lorbefenTree1.GetSelectedNodeTag().DetailType == CateLogType.RECYCLE)//按下回收箱
             {
-                foreach (ToolStripItem ts in toolStripDropDownButton1.DropDownItems)
+                foreach (ToolStripItem ts in toolStripDropDownBatch.DropDownItems)
                 {
                     ts.Enabled = false;
                 }
             }
             else if (lorbefenItemList1.SelectedIndices.Count <= 1)//选0个或者只选择1个
             {
-                foreach (ToolStripItem ts in toolStripDropDownButton1.DropDownItems)
+                foreach (ToolStripItem ts in toolStripDropDownBatch.DropDownItems)
                 {
                     ts.Enabled = false;
                 }
             }
             else
             {
-                foreach (ToolStripItem ts in toolStripDropDownButton1.DropDownItems)
+                foreach (ToolStripItem ts in toolStripDropDownBatch.DropDownItems)
                 {
                     // 批量消保 is matched by Name rather than Text and is disabled whenever the user's
                     // XbStatus is 0, even with a valid multi-selection.
@@ -707,7 +707,7 @@ namespace GalveVan
 			ShowBatchHostWindow(items, new int[] { 4 }, headers, binding, ItemProperty.ItemDesc);
 		}
 
-		private void toolStripMenuItem12_Click(object sender, System.EventArgs e)
+		private void 全新详情描述ToolStripMenuItem2_Click(object sender, System.EventArgs e)
 		{
 			toolStripMenuItemdesc_Click(null,null);
 		}
@@ -717,7 +717,7 @@ namespace GalveVan
 			toolStripMenuItemdesc_Click(null,null);
 		}
 
-		private void toolStripMenuItem13_Click(object sender, System.EventArgs e)
+		private void 全新详情描述ToolStripMenuItem1_Click(object sender, System.EventArgs e)
 		{	
 			toolStripMenuItemdesc_Click(null, null);
 		}
@@ -738,7 +738,7 @@ namespace GalveVan
         {
 
         }
-		private void toolStripMenuItem12_Click_1(object sender, EventArgs e)
+		private void 导入淘宝商品ToolStripMenuItem1_Click(object sender, EventArgs e)
 		{
 
 			// The status text is set before the modal dialog and reset after it closes, so it
@@ -803,7 +803,7 @@ namespace GalveVan
 
 		private void 导入淘宝商品ToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			toolStripMenuItem12_Click_1(null, null);
+			导入淘宝商品ToolStripMenuItem1_Click(null, null);
 		}
 
        

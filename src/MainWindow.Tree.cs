@@ -803,7 +803,7 @@ namespace GalveVan
 
         private void DoUpload(string text, GalveVan.Logic.Category.NodeTag nt)
         {
-            toolStripButton2_Click(null, null);
+            上传ToolStripButton_Click(null, null);
         }
 
         private void DoDownload(string text, GalveVan.Logic.Category.NodeTag nt)

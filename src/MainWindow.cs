@@ -194,7 +194,7 @@ public partial class MainWindow : Form {
     }
 
     private void MenuItem_commodity_upload_Click(object sender, EventArgs e) {
-      this.toolStripButton2_Click(sender, e);
+      this.上传ToolStripButton_Click(sender, e);
     }
 
     private void MenuItem_commodity_download_Click(object sender, EventArgs e) {
@@ -227,11 +227,11 @@ public partial class MainWindow : Form {
       lorbefenTree1.ChangeDescForNodes(null);
     }
 
-    // Here we use the same synchronise method with toolbar (toolStripButton4_Click).
+    // Here we use the same synchronise method with toolbar (同步店铺ToolStripButton_Click).
     private void MenuItem_commodity_sync_Click(object sender, EventArgs e) {
       // The sync handler runs modally first, then the current category is reloaded with forced
       // refresh.
-      this.toolStripButton4_Click(sender, e);
+      this.同步店铺ToolStripButton_Click(sender, e);
       this.lorbefenTree1_CategoryChosen(this._cachedCategory, true);
     }
 
@@ -630,7 +630,7 @@ public partial class MainWindow : Form {
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
 		private void MenuItem_data_category_sync_Click(object sender, EventArgs e) {
-			this.toolStripButton1_Click_1(sender, e);
+			this.类目同步ToolStripButton_Click(sender, e);
 		}
 
 		/// <summary>

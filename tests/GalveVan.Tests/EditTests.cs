@@ -154,7 +154,7 @@ namespace GalveVan.Tests
                 Assert.Equal(2, app.List.Items.Count);
                 app.Get<TextBox>("tbKeyWord").Text = "";
                 App.AnswerMessage(DialogResult.OK);
-                app.Call("pictureBox1_Click", null, null);
+                app.Call("pictureBoxSearch_Click", null, null);
                 app.Choose("本地商品");
                 App.Answer<Search>(delegate(Search dialog)
                 {

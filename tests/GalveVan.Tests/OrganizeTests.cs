@@ -278,8 +278,8 @@ namespace GalveVan.Tests
                 app.SelectRows(0, 1);
                 app.Call("MenuItem_batch_DropDownOpened", null, null);
                 Assert.True(app.Get<ToolStripMenuItem>("MenuItem_batch").DropDownItems[0].Enabled);
-                app.Call("toolStripDropDownButton1_MouseEnter", null, null);
-                Assert.True(app.Get<ToolStripDropDownButton>("toolStripDropDownButton1").DropDownItems[0].Enabled);
+                app.Call("toolStripDropDownBatch_MouseEnter", null, null);
+                Assert.True(app.Get<ToolStripDropDownButton>("toolStripDropDownBatch").DropDownItems[0].Enabled);
                 app.Choose("仓库中的商品");
                 app.SelectRows(0);
                 app.Call("contextMenuStrip1_Opening", null, new System.ComponentModel.CancelEventArgs());
@@ -289,7 +289,7 @@ namespace GalveVan.Tests
                 app.SelectRows(0);
                 app.Call("contextMenuStrip1_Opening", null, new System.ComponentModel.CancelEventArgs());
                 Assert.True(Enabled(app, "contextMenuStrip1", "移动模板") && Enabled(app, "contextMenuStrip1", "删除模板"));
-                Assert.True(app.Get<ToolStripMenuItem>("toolStripMenuItem5").Available);
+                Assert.True(app.Get<ToolStripMenuItem>("模板建商品ToolStripMenuItem1").Available);
                 app.Call("MenuItem_template_MouseEnter", null, null);
                 Assert.True(app.Get<ToolStripMenuItem>("模板建商品ToolStripMenuItem").Enabled);
                 app.Choose("回收站");
