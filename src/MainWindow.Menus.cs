@@ -700,11 +700,10 @@ namespace GalveVan
 
 		private void toolStripMenuItemdesc_Click(object sender, System.EventArgs e)
 		{
-			List<Item> items = GetSelectedItems();
 			string[] headers = new string[] { "商品名", "类目", "价格", "修改前HTML", "修改后HTML" };
 			string[] binding = new string[] { "item_name", "icid", "item_price", "item_desc", "new_item_desc" };
 			// Same layout as the expiry-date batch edit: column 4 binds "new_item_desc".
-			ShowBatchHostWindow(items, new int[] { 4 }, headers, binding, ItemProperty.ItemDesc);
+			ShowBatchHostWindow(GetSelectedItems(), new int[] { 4 }, headers, binding, ItemProperty.ItemDesc);
 		}
 
 		private void 全新详情描述ToolStripMenuItem2_Click(object sender, System.EventArgs e)

@@ -243,8 +243,7 @@ public partial class MainWindow : Form {
 		private void MenuItem_batch_price_Click(object sender, EventArgs e) {
 	    string[] headers = new string[] {"商品名", "类目", "修改前价格", "修改后价格"};
 	    string[] fields = new string[] {"item_name", "icid", "item_price", "new_price"};
-	    List<Item> itemist = GetSelectedItems();
-	    ShowBatchHostWindow(itemist, new int[] {3}, headers, fields, ItemProperty.ItemName); 
+	    ShowBatchHostWindow(GetSelectedItems(), new int[] {3}, headers, fields, ItemProperty.ItemName); 
 		}
 
     // 选择完成后，进入新的编辑界面。
@@ -293,9 +292,6 @@ public partial class MainWindow : Form {
 		}
 
     private void ReSelectItems(List<Item> list) {
-      ListView lv = this.lorbefenItemList1;
-      // i runs in step with the foreach so that it always equals the index of lvi in Items.
-      int i = 0;
       foreach (ListViewItem lvi in this.lorbefenItemList1.Items) {
         Item item = lvi.Tag as Item;
 
@@ -304,9 +300,8 @@ public partial class MainWindow : Form {
           return i1.loc_id == item.loc_id;
         });
         if (i2 != null) {
-          lv.Items[i].Selected = true;
+          lvi.Selected = true;
         }
-        i++;
       }
 
       this.lorbefenItemList1.Focus();
@@ -560,7 +555,6 @@ public partial class MainWindow : Form {
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
 		private void MenuItem_batch_quality_Click(object sender, EventArgs e) {
-		  List<Item> itemlist = GetSelectedItems();
 		  string[] headers = new string[] {"商品名", "类目", "价格", "修改前成色", "修改后成色"};
 		  string[] fields = new string[] {"item_name", "icid", "item_price", "quality", "new_quality"};
 		  ShowBatchHostWindow(GetSelectedItems(), new int[] {4}, headers, fields, ItemProperty.Status);				
@@ -572,7 +566,6 @@ public partial class MainWindow : Form {
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
 		private void MenuItem_batch_recommandation_Click(object sender, EventArgs e) {
-		  List<Item> itemlist = GetSelectedItems();
 		  string[] headers = new string[] {"商品名", "类目", "价格", "修改前是否店铺推荐", "修改后是否店铺推荐"};
 		  string[] fields = new string[] {"item_name", "icid", "item_price", "loc_is_recommand_str", "new_loc_is_recommand_str"};
 		  ShowBatchHostWindow(GetSelectedItems(), new int[] {4}, headers, fields, ItemProperty.LocIsRecommand);				
@@ -584,7 +577,6 @@ public partial class MainWindow : Form {
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
 		private void MenuItem_batch_HTML_replacement_Click(object sender, EventArgs e) {
-		  List<Item> itemlist = GetSelectedItems();
 		  string[] headers = new string[] {"商品名", "类目", "价格", "修改前HTML", "修改后HTML"};
 		  string[] fields = new string[] {"item_name", "icid", "item_price", "item_desc", "new_item_desc"};
 		  ShowBatchHostWindow(GetSelectedItems(), new int[] {4}, headers, fields, ItemProperty.ItemDesc);						
