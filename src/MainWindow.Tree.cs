@@ -134,7 +134,7 @@ namespace GalveVan
         #endregion
 
 
-        #region page_launcher
+        #region 启动
 
         private void MainWindow_Shown(object sender, EventArgs e)
         {
@@ -171,7 +171,7 @@ namespace GalveVan
         }
         #endregion
 
-        #region page_commodity_management
+        #region 分类树
         /// <summary>
         /// 填充树子节点
         /// </summary>
@@ -238,7 +238,7 @@ namespace GalveVan
 
         #endregion
 
-        #region page_commodity_Operations_in_MainWindow Partial Methods
+        #region 商品列表和商品详情
 
         private void dataGridView1_RowEnter(object sender, DataGridViewCellEventArgs e)
         {
