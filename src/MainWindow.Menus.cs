@@ -84,7 +84,7 @@ namespace GalveVan
         }
         #endregion
 
-        #region MenuOp:上架
+        #region MenuOp:删除商品分类
 
         private void 删除商品分类ToolStripMenuItem_Click(object sender, EventArgs e)
         {

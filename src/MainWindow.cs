@@ -696,7 +696,7 @@ public partial class MainWindow : Form {
       this.tbKeyWord.Tag = true;
     }
     
-    #region Item list management menu item events
+    #region Tree batch-edit menu item events
     private void lorbefenTree1_batch_price_Click(object sender, EventArgs e) { // items in the price column are editable
       string[] headers = new string[] { "商品名", "类目", "修改前价格", "修改后价格" };
       string[] fields = new string[] { "item_name", "icid", "item_price", "new_price" };
